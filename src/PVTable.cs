@@ -1,0 +1,6 @@
+#pragma warning disable
+public class PVTable
+{
+    public PVEntry[] data;
+    public int numEntries;
+};
