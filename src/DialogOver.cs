@@ -181,9 +181,10 @@ public class DialogOver : MonoBehaviour
         else
             exp.text = "+" + intExp;
 
-        // Standard games clear their saved board so a finished match cannot be resumed.
-        if (MenuController.Instance.typeGame == TypePlay.Standard)
-            MenuController.SaveString("DATA_GAME", string.Empty);
+        // Games on one device clear their saved board so a finished match cannot be resumed.
+        if (MenuController.Instance.typeGame == TypePlay.None || MenuController.Instance.typeGame == TypePlay.Single ||
+            MenuController.Instance.typeGame == TypePlay.Two)
+            PlayerPrefs.SetString("DATA_GAME", string.Empty);
 
         // rateEXP is passed as the coin award: 50 win, 25 draw, 0 loss.
         MenuController.Instance.GetCoins(rateEXP, false);

@@ -1250,7 +1250,7 @@ public class GameManager : Engine
             SaveGame(true);
         }
         var state = GameState();
-        if (state != BoardState.Playing)
+        if (state != BoardState.InProgress)
         {
             GameOver(state);
             return;
@@ -1510,7 +1510,7 @@ public class GameManager : Engine
     /// FakeOnline sends computer moves through PlayerChessController so they look like a remote
     /// player. In real online play (playWithComputer false) computer moves are ignored.
     /// </summary>
-    public void OnComputerPlayed(int from, int to)
+    public override void OnComputerPlayed(int from, int to)
     {
         LastSquareFrom = (Squares)from;
         LastSquareTo = (Squares)to;

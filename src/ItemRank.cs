@@ -56,7 +56,7 @@ public class ItemRank : MonoBehaviour
 		}
 		else
 		{
-			flag.gameObject.SetActive(true);
+			this.flag.gameObject.SetActive(true);
 			Sprite flag = RankingController.Instance.GetFlag(ranking.Code);
 			if ((bool)flag)
 			{

@@ -820,7 +820,7 @@ public class LoginController : MonoBehaviour
         strPass = pass;
     }
 
-    void SaveString(string key, string value)
+    public static void SaveString(string key, string value)
     {
         PlayerPrefs.SetString(StringToBase64(key), StringToBase64(value));
         PlayerPrefs.Save();
@@ -843,7 +843,7 @@ public class LoginController : MonoBehaviour
         return System.Text.Encoding.UTF8.GetString(base64EncodedBytes);
     }
 
-    string ReadString(string key)
+    public static string ReadString(string key)
     {
         string str = string.Empty;
         str = Base64ToString(PlayerPrefs.GetString(StringToBase64(key)));

@@ -116,9 +116,9 @@ public class SupportAnimator : MonoBehaviour
     public bool EAction(string nameEffect)
     {
         SparepartController spart = transform.parent.GetComponent<SparepartController>();
-        // A piece with any skills always returns true, so the regular attack effects below are
-        // skipped even if no skill is in use.
-        if (nameEffect == "Attack" && spart.pieceSkill.Count > 0)
+        // A piece with a skill in use attacks through it, so the regular attack effects below are
+        // skipped.
+        if (nameEffect == "Attack" && spart.pieceSkill.Exists(s => s.Using))
         {
             foreach (SparepartSkill it in spart.pieceSkill)
             {
