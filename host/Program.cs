@@ -170,9 +170,9 @@ public static class Program
 
     static string Format(object value)
     {
-        if (value is UnityEngine.Object o && o == null)
+        if (value is UnityEngine.Object o)
         {
-            return "null";
+            return o == null ? "null" : o.name;
         }
         if (value is string || !(value is IEnumerable items))
         {

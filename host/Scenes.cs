@@ -57,13 +57,13 @@ public static class Scenes
     /// Fills each empty serialized field that holds a Unity object with a blank one, as a child
     /// named after the field.
     /// </summary>
-    public static void Fill(Component component)
+    public static void Fill(Component component, GameObject holder = null)
     {
         for (var type = component.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
         {
             foreach (var field in type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
             {
-                if ((!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || field.IsNotSerialized)
+                if ((!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || field.IsDefined(typeof(NonSerializedAttribute)))
                 {
                     continue;
                 }
@@ -72,7 +72,7 @@ public static class Scenes
                 {
                     continue;
                 }
-                var blank = Blank(field.FieldType, field.Name, component.gameObject);
+                var blank = Blank(field.FieldType, field.Name, holder ?? component.gameObject);
                 if (blank != null)
                 {
                     field.SetValue(component, blank);
@@ -87,17 +87,18 @@ public static class Scenes
         {
             return type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(type) : null;
         }
+        // Each blank has a holder of its own, as a scene's widgets do.
         if (type == typeof(GameObject))
         {
-            return Child(owner, name);
+            return Child(Child(owner, name + "Holder"), name);
         }
         if (type == typeof(Transform))
         {
-            return Child(owner, name).transform;
+            return Child(Child(owner, name + "Holder"), name).transform;
         }
         if (typeof(Component).IsAssignableFrom(type))
         {
-            return Child(owner, name).AddComponent(type);
+            return Child(Child(owner, name + "Holder"), name).AddComponent(type);
         }
         if (typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.IsAbstract)
         {
@@ -113,9 +114,27 @@ public static class Scenes
     /// </summary>
     static T Template<T>(GameObject parent, string name) where T : Component
     {
-        var row = Add<T>(Child(Child(parent, name + "List"), name));
+        var panel = Child(parent, name + "Panel");
+        panel.AddComponent<RectTransform>().sizeDelta = new Vector2(800, 480);
+        var list = Child(panel, name + "List");
+        list.AddComponent<RectTransform>();
+        var row = Add<T>(Child(list, name));
         row.gameObject.SetActive(false);
         return row;
+    }
+
+    /// <summary>
+    /// The scene's wiring of a settings panel: each toggle calls the owner's ChangeSetting.
+    /// </summary>
+    static void Wire(Component owner)
+    {
+        foreach (var field in owner.GetType().GetFields())
+        {
+            if (field.FieldType == typeof(Toggle))
+            {
+                ((Toggle)field.GetValue(owner)).onValueChanged.AddListener(on => owner.gameObject.SendMessage("ChangeSetting"));
+            }
+        }
     }
 
     static void Fade(GameObject root)
@@ -237,13 +256,14 @@ public static class Scenes
     {
         Assets();
         var root = Root("Login");
-        var login = root.AddComponent<LoginController>();
+        var login = Root("LoginController").AddComponent<LoginController>();
         login.gameController = gameController;
         login.spc = Spc(Child(root, "Armies"));
         login.itemAcc = Template<ItemAcc>(root, "ItemAcc").gameObject;
-        Fill(login);
+        Fill(login, root);
         Fade(root);
         root.SetActive(true);
+        login.gameObject.SetActive(true);
     }
 
     /// <summary>
@@ -257,31 +277,38 @@ public static class Scenes
         return spc;
     }
 
+    /// <summary>
+    /// The lobby's managers are kept into the match; its widgets belong to the scene.
+    /// </summary>
     static void Lobby()
     {
         Assets();
         var root = Root("Lobby");
-        var menu = Add<MenuController>(root);
-        menu.playerUI = Add<PlayerUI>(Child(root, "PlayerUI"));
+        var ui = Root("LobbyUI");
+        var menu = root.AddComponent<MenuController>();
+        menu.playerUI = Add<PlayerUI>(Child(ui, "PlayerUI"));
+        Fill(menu, ui);
+        Wire(menu);
 
         var select = root.AddComponent<SelectPlayerController>();
         select.SidePiece = armies;
         select.playerMap = maps;
         select.playerAvata = avatars;
-        select.itemAvata = Template<ItemAvata>(root, "ItemAvata").gameObject;
-        select.itemsSide = Template<ItemSide>(root, "ItemSide").gameObject;
-        select.itemShop = Template<ItemShop>(root, "ItemShop").gameObject;
-        select.itemMap = Template<ItemMap>(root, "ItemMap").gameObject;
-        Fill(select);
+        select.itemAvata = Template<ItemAvata>(ui, "ItemAvata").gameObject;
+        select.itemsSide = Template<ItemSide>(ui, "ItemSide").gameObject;
+        select.itemsSide.AddComponent<LayoutElement>();
+        select.itemShop = Template<ItemShop>(ui, "ItemShop").gameObject;
+        select.itemMap = Template<ItemMap>(ui, "ItemMap").gameObject;
+        Fill(select, ui);
 
         var ranking = root.AddComponent<RankingController>();
-        ranking.itemRank = Template<ItemRank>(root, "ItemRank").transform;
-        Fill(ranking);
+        ranking.itemRank = Template<ItemRank>(ui, "ItemRank").transform;
+        Fill(ranking, ui);
         var rooms = root.AddComponent<RoomViewerController>();
-        rooms.itemRoom = Template<ItemRoom>(root, "ItemRoom").transform;
-        Fill(rooms);
-        var news = Child(root, "News");
-        news.AddComponent<RectTransform>();
+        rooms.itemRoom = Template<ItemRoom>(ui, "ItemRoom").transform;
+        Fill(rooms, ui);
+        var news = Child(ui, "News");
+        news.AddComponent<RectTransform>().sizeDelta = new Vector2(800, 30);
         var ticker = news.AddComponent<NotificationInGame>();
         var mes = Child(news, "ItemMes");
         mes.AddComponent<RectTransform>();
@@ -289,10 +316,9 @@ public static class Scenes
         mes.SetActive(false);
         ticker.itemMes = mes;
 
-        var scene = Root("LobbyUI");
-        MainCamera(scene);
-        Fade(scene);
-        scene.SetActive(true);
+        MainCamera(ui);
+        Fade(ui);
+        ui.SetActive(true);
         root.SetActive(true);
     }
 
@@ -326,6 +352,7 @@ public static class Scenes
         coin.SetActive(false);
         manager.effectCoin = coin;
         Fill(manager);
+        Wire(manager);
 
         var chat = root.AddComponent<ChatController>();
         foreach (var row in new[] { "itemChat", "itemForm", "itemFormFace" })

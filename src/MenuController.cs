@@ -77,6 +77,7 @@ public class MenuController : MonoBehaviour
     public Light sunLight;
     public Animator shopMess;
     public PlayerUI playerUI;
+    private bool wasUpdate = false;     //Setting toggles are filled
 
     void Awake()
     {
@@ -145,13 +146,19 @@ public class MenuController : MonoBehaviour
         tog2DMap.isOn = map2D;
         togAutoSave.isOn = autoSave;
         togUsingDpad.isOn = usingDpad;
+        wasUpdate = true;
     }
 
     /// <summary>
-    /// The lobby's setting toggles call this; the values are saved at once.
+    /// The lobby's setting toggles call this once UpdateSetting has filled them; the values are
+    /// saved at once.
     /// </summary>
     public void ChangeSetting()
     {
+        if (!wasUpdate)
+        {
+            return;
+        }
         audioBack = togBGAudio.isOn;
         audioAc = togACAudio.isOn;
         reduceEf = togReduceEf.isOn;

@@ -149,7 +149,7 @@ namespace UnityEngine
                 }
                 else
                 {
-                    var tex = new Texture2D(4, 4) { name = Path.GetFileNameWithoutExtension(file) };
+                    var tex = new Texture2D(4, 4);
                     o = made == typeof(Sprite) ? Sprite.Create(tex, new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f)) : tex;
                 }
                 o.name = Path.GetFileNameWithoutExtension(file);

@@ -346,7 +346,7 @@ namespace UnityEngine
                 c.Kill();
             }
             destroyed = true;
-            all.Remove(this);
+            all.RemoveAll(g => (object)g == this);
         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }

@@ -63,7 +63,7 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
             foreach (var i in invokes.ToArray())
             {
-                if (Time.timeD >= i.Item3 && invokes.Remove(i))
+                if (Time.timeD >= i.Item3 && invokes.RemoveAll(x => x == i) > 0)
                 {
                     var m = Method(i.Item1.GetType(), i.Item2, 0);
                     if (m == null)
@@ -79,7 +79,7 @@ namespace UnityEngine
             Each("LateUpdate");
             foreach (var d in destroys.ToArray())
             {
-                if (Time.timeD >= d.Item2 && destroys.Remove(d))
+                if (Time.timeD >= d.Item2 && destroys.RemoveAll(x => x == d) > 0)
                 {
                     Object.DestroyNow(d.Item1);
                 }

@@ -1,0 +1,52 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// Starts the game afresh as the host does, each time with a PlayerPrefs folder of its own, and
+    /// drives it with the host's commands.
+    /// </summary>
+    public static class Play
+    {
+        public static void Start(string scene = "Trademark")
+        {
+            Environment.SetEnvironmentVariable("GAME_PREFS_DIR", Path.Combine(Path.GetTempPath(), "chess-tests", Guid.NewGuid().ToString("N")));
+            Scenes.Register();
+            PlayerLoop.Reset();
+            SceneManager.LoadScene(scene);
+            PlayerLoop.Frame();
+        }
+
+        public static string Run(params string[] lines)
+        {
+            return string.Join("\n", lines.Select(Program.Run));
+        }
+
+        /// <summary>
+        /// From the splash to the lobby as a guest with no server.
+        /// </summary>
+        public static void ToLobby()
+        {
+            Start();
+            Run("wait 7", "call LoginController.PlayAsGuest", "wait 3");
+        }
+
+        /// <summary>
+        /// From the lobby into a match of that mode (TypePlay).
+        /// </summary>
+        public static void ToMatch(string mode, params string[] lobby)
+        {
+            ToLobby();
+            Run("call MenuController.ChangeTypeGame " + mode);
+            Run(lobby);
+            Run("call SelectPlayerController.CreateGame", "wait 3");
+        }
+    }
+}
