@@ -209,7 +209,7 @@ public static class Scenes
         avatars = new List<Avata>();
         foreach (AvataType type in new[] { AvataType.Male, AvataType.Female, AvataType.Male, AvataType.Other })
         {
-            avatars.Add(new Avata { name = type + " " + avatars.Count, avataType = type, sprite = Resources.Load<Sprite>("Faces/Face0") });
+            avatars.Add(new Avata { name = type + " " + avatars.Count, avataType = type, sprite = new Sprite { name = "Avatar" + avatars.Count } });
         }
     }
 
@@ -361,6 +361,16 @@ public static class Scenes
             typeof(ChatController).GetField(row).SetValue(chat, item.transform);
         }
         Add<ItemForm>(chat.itemFormFace.gameObject);
+        foreach (var side in new[] { "itemShowFaceSever", "itemShowFaceClient" })
+        {
+            var bubble = Child(Child(root, side + "Holder"), side);
+            bubble.AddComponent<Animator>();
+            Child(bubble, "Face").AddComponent<Image>();
+            Child(bubble, "Phrase").AddComponent<Text>();
+            bubble.AddComponent<ChatFace>();
+            bubble.SetActive(false);
+            typeof(ChatController).GetField(side).SetValue(chat, bubble.transform);
+        }
         Fill(chat);
         Add<DialogOver>(Child(root, "DialogOver"));
         Fade(root);

@@ -1319,8 +1319,8 @@ public class GameManager : Engine
 
     /// <summary>
     /// Checkmate shows the losing king dying and points the camera at it. Stalemate and repetition
-    /// frame both kings, then open the dialog after 2 s through Invoke. A mate only stores st and
-    /// does not open the dialog itself.
+    /// frame both kings, then open the dialog after 2 s through Invoke; a mate opens it after 5 s
+    /// through WaitToOverGame.
     /// </summary>
     public void GameOver(BoardState state)
     {
@@ -1384,6 +1384,8 @@ public class GameManager : Engine
             default:
                 break;
         }
+        if (state == BoardState.BlackMate || state == BoardState.WhiteMate)
+            StartCoroutine(WaitToOverGame(state));
         CameraController.Instance.RotateToNew(pointFrom, pointTo);
 
         st = state;
@@ -1514,6 +1516,7 @@ public class GameManager : Engine
     {
         LastSquareFrom = (Squares)from;
         LastSquareTo = (Squares)to;
+        StartCoroutine(ComputerChat("RANDOM", true));
         if (MenuController.Instance.typeGame == TypePlay.FakeOnline)
         {
             PlayerChessController.Instance.MoveChess(from, to);
@@ -1527,9 +1530,23 @@ public class GameManager : Engine
         }
     }
 
+    /// <summary>
+    /// Takes back the last move, and the computer's reply with it, then rebuilds the models.
+    /// </summary>
     public void Undo()
     {
         UndoMove();
+        if (SideToPlay() != mySide)
+            UndoMove();
+        foreach (var piece in PieceObj)
+        {
+            if (piece)
+                Destroy(piece.gameObject);
+        }
+        PieceObj = new Transform[64];
+        CancelMove();
+        DragingFrom = -1;
+        UpdateBoard();
     }
 
     public void CheckMove()
@@ -1620,14 +1637,17 @@ public class GameManager : Engine
     }
 
     /// <summary>
-    /// Applies an opponent or computer move with no network echo and no statistics.
+    /// Applies an opponent or computer move with no network echo and no statistics. A pawn that
+    /// arrives as another piece was promoted.
     /// </summary>
     public void ClientMovePiece(int from, int to)
     {
         pieceto = GetPieceAt(to);
+        int moved = GetPieceAt(from);
         var run = TryToMove(from, to);
         if (run)
         {
+            isPromotion = GetPieceAt(to) != moved;
             COTimer(false);
             Move(from, to);
         }

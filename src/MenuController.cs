@@ -296,12 +296,34 @@ public class MenuController : MonoBehaviour
     #endregion
 
     #region Equipment
+    /// <summary>
+    /// An army card chosen; SelectPlayerController then opens its shop.
+    /// </summary>
     public void EquippedPiece()
     {
+        AudioController.Instance.AudioClick();
     }
 
+    /// <summary>
+    /// A shop row pressed, on the piece the shop shows: an owned part is put on, or taken off
+    /// (scrapped) when in use; one not owned is tried on, to be bought with the row's Buy.
+    /// </summary>
     public void EquippedBuy(int i, int j, bool owned, int p)
     {
+        var spc = SelectPlayerController.Instance.parent3DShop.GetChild(0).GetComponent<SparepartController>();
+        if (!owned)
+        {
+            spc.TrySparepart(i, j);
+        }
+        else if (spc.pieceSparepart[i].SparepartItem[j].Using)
+        {
+            spc.ScrapSparepart(i, j);
+        }
+        else
+        {
+            spc.UseSparepart(i, j);
+        }
+        AudioController.Instance.AudioClick();
     }
     #endregion
 
