@@ -19,6 +19,7 @@ public static class Scenes
     static List<PieceSide> armies;
     static List<Map> maps;
     static List<Avata> avatars;
+    static SelectPlayerController spc;
 
     public static void Register()
     {
@@ -26,6 +27,7 @@ public static class Scenes
         SceneManager.Register("Login", Login);
         SceneManager.Register("LobbyScene", Lobby);
         SceneManager.Register("GameScene", Match);
+        SceneManager.Register("Preview", Preview.Build);
     }
 
     #region Helpers
@@ -175,6 +177,8 @@ public static class Scenes
         Add<Recorder>(services);
         Add<PhotonManager>(services);
         Add<DebugController>(services);
+        Add<OnlineNotification>(services);
+        Add<Kakera.Unimgpicker>(Child(services, "Unimgpicker"));
         gameController = services.transform;
 
         armies = new List<PieceSide>();
@@ -214,8 +218,9 @@ public static class Scenes
     }
 
     /// <summary>
-    /// A piece prefab: Piece and SparepartController (one part slot with two part models, one
-    /// skill), the model child with SupportAnimator and Animator, and the 2D icon.
+    /// A piece prefab: Piece and SparepartController (one part slot with two part models, the
+    /// second worn and the first for sale, not sold for pawns; one skill), the model child with
+    /// SupportAnimator and Animator, and the 2D icon.
     /// </summary>
     static Transform Piece(string army, string kind)
     {
@@ -227,17 +232,19 @@ public static class Scenes
         piece.effectWeapon = new List<GameObject>();
         var parts = go.AddComponent<SparepartController>();
         parts.Name = army + kind;
-        var slot = new SparepartPiece { Name = "Weapon", Sparepart = Sparepart.Weapon, Parent = Child(model, "Mount").transform, CanSee = true, SparepartItem = new List<SparepartItem>() };
+        var slot = new SparepartPiece { Name = "Weapon", Sparepart = Sparepart.Weapon, Parent = Child(model, "Mount").transform, CanSee = kind != "Pawn", SparepartItem = new List<SparepartItem>() };
         for (int i = 0; i < 2; i++)
         {
             var part = Child(assets, army + kind + "Weapon" + i);
             part.AddComponent<MeshRenderer>();
             part.AddComponent<ItemSparepart>();
-            slot.SparepartItem.Add(new SparepartItem { Name = "Weapon " + i, Transform = part.transform, Price = i * 100, Owned = i == 0, Using = i == 0, InShop = true });
+            slot.SparepartItem.Add(new SparepartItem { Name = "Weapon " + i, Transform = part.transform, Price = (1 - i) * 100, Owned = i == 1, Using = i == 1, InShop = true });
         }
         parts.pieceSparepart = new List<SparepartPiece> { slot };
         parts.pieceSkill = new List<SparepartSkill> { new SparepartSkill { Name = "Fire", Price = 50, InShop = true, pathGif = string.Empty } };
         Fill(parts);
+        Child(model, "Body").AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material { name = army };
+        model.AddComponent<SkinnedMeshBaker>();
         return go.transform;
     }
     #endregion
@@ -258,7 +265,7 @@ public static class Scenes
         var root = Root("Login");
         var login = Root("LoginController").AddComponent<LoginController>();
         login.gameController = gameController;
-        login.spc = Spc(Child(root, "Armies"));
+        login.spc = spc ? spc : (spc = Spc(Child(assets, "Armies")));
         login.itemAcc = Template<ItemAcc>(root, "ItemAcc").gameObject;
         Fill(login, root);
         Fade(root);
@@ -267,7 +274,8 @@ public static class Scenes
     }
 
     /// <summary>
-    /// An inactive SelectPlayerController that only carries the armies, for the login's sync.
+    /// An inactive SelectPlayerController that only carries the armies, for the login's sync; an
+    /// asset, so the lobby's sync still reads it.
     /// </summary>
     static SelectPlayerController Spc(GameObject holder)
     {
@@ -287,8 +295,11 @@ public static class Scenes
         var ui = Root("LobbyUI");
         var menu = root.AddComponent<MenuController>();
         menu.playerUI = Add<PlayerUI>(Child(ui, "PlayerUI"));
+        menu.playerUI.isSever = true;
         Fill(menu, ui);
         Wire(menu);
+        menu.rewardMonthObj.AddComponent<Animator>();
+        menu.rewardMonthObj.SetActive(false);
 
         var select = root.AddComponent<SelectPlayerController>();
         select.SidePiece = armies;
@@ -300,10 +311,17 @@ public static class Scenes
         select.itemShop = Template<ItemShop>(ui, "ItemShop").gameObject;
         select.itemMap = Template<ItemMap>(ui, "ItemMap").gameObject;
         Fill(select, ui);
+        select.parent3DShop.gameObject.AddComponent<RotateControl>().autoRotate = true;
+        var mapList = select.itemMap.transform.parent.gameObject;
+        mapList.transform.parent.gameObject.AddComponent<ScrollRect>();
+        mapList.AddComponent<GridLayoutGroup>();
+        mapList.AddComponent<GridSnap>();
 
         var ranking = root.AddComponent<RankingController>();
         ranking.itemRank = Template<ItemRank>(ui, "ItemRank").transform;
         Fill(ranking, ui);
+        ranking.itemRank.gameObject.AddComponent<Image>();
+        ranking.spriteTop = new List<Sprite> { new Sprite { name = "Gold" }, new Sprite { name = "Silver" }, new Sprite { name = "Bronze" } };
         var rooms = root.AddComponent<RoomViewerController>();
         rooms.itemRoom = Template<ItemRoom>(ui, "ItemRoom").transform;
         Fill(rooms, ui);
@@ -351,8 +369,15 @@ public static class Scenes
         Add<EffectCoin>(coin);
         coin.SetActive(false);
         manager.effectCoin = coin;
+        var map2D = Child(root, "Map2D");
+        map2D.AddComponent<RectTransform>().sizeDelta = new Vector2(300, 300);
+        map2D.AddComponent<RawImage>();
+        manager.map2D = map2D.transform;
         Fill(manager);
         Wire(manager);
+        manager.checkTitle.gameObject.AddComponent<GradientText>();
+        map2D.AddComponent<Pixelation>().cam = manager.camera2D.gameObject.AddComponent<Camera>();
+        manager.camera2D.gameObject.AddComponent<ResetAspect>().projection = CameraProjection.Orthographic;
 
         var chat = root.AddComponent<ChatController>();
         foreach (var row in new[] { "itemChat", "itemForm", "itemFormFace" })

@@ -42,7 +42,6 @@ public class ADSController : MonoBehaviour
         if (interstitial != null)
             interstitial.Destroy();
         interstitial = new InterstitialAd(interstitialId);
-        state = AdsState.Created;
         interstitial.OnAdLoaded += (sender, args) => state = AdsState.Loaded;
         interstitial.OnAdFailedToLoad += (sender, args) => state = AdsState.Error;
         state = AdsState.Loading;

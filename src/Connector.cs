@@ -71,6 +71,7 @@ public class Connector : MonoBehaviour
 
     public void UploadData(int state, int count, int exp, bool isCom = false)
     {
+        s = state;
         if (isCom == false)
         {
             Dictionary<string, string> values = new Dictionary<string, string>();
@@ -93,13 +94,11 @@ public class Connector : MonoBehaviour
             values.Add("Exp", exp.ToString());
             StartCoroutine(UploadData(values));
         }
-
-        s = state;
     }
 
     void AfterUpload(bool obj)
     {
-        if (obj == true)
+        if (obj == true && s != -1)
         {
             MenuController.SaveString(s.ToString(), "0");
             MenuController.SaveString("EXP", "0");

@@ -125,6 +125,8 @@ public class MenuController : MonoBehaviour
         StartCoroutine(Connector.Instance.CheckCountry());
         if (playerUI)
         {
+            // The player is the owner (server side) of the card and of an offline match.
+            SelectPlayerController.Instance.strSeverAvatar = SelectPlayerController.Instance.strMyAvatar;
             playerUI.CreateData();
         }
     }
@@ -328,9 +330,16 @@ public class MenuController : MonoBehaviour
     #endregion
 
     #region Storage
+    /// <summary>
+    /// Each change of local data is also uploaded to the logged-in account (LoginController.AutoSync).
+    /// </summary>
     public static void SaveString(string key, string value)
     {
         LoginController.SaveString(key, value);
+        if (LoginController.Instance)
+        {
+            LoginController.Instance.AutoSync();
+        }
     }
 
     public static string ReadString(string key)

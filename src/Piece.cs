@@ -194,7 +194,10 @@ public class Piece : MonoBehaviour
     public void EffectDie()
     {
         currentState = PieceState.Die;
-        GameManager.Instance.EffectUpdateCoin(transform.position, whoIam);
+        if (GameManager.Instance)
+        {
+            GameManager.Instance.EffectUpdateCoin(transform.position, whoIam);
+        }
         GetComponent<SparepartController>().DestroySparepart();
     }
 

@@ -111,7 +111,7 @@ public class SparepartController : MonoBehaviour
         // per skill, each followed by ';'.
         skillSparepart = MenuController.ReadString("Skill" + Name);
         skillDataSparepart = MenuController.ReadString("SkillData" + Name);
-        if (skillSparepart == string.Empty)
+        if (skillDataSparepart == string.Empty)
         {
             SaveSkillSparepart();
         }
@@ -123,9 +123,9 @@ public class SparepartController : MonoBehaviour
                 pieceSkill[i].Owned = MenuController.ConvertBool(Data[i]);
                 pieceSkill[i].Using = false;
             }
-            // This throws if the stored index is empty, which happens when no skill was marked
-            // Using at save time.
-            pieceSkill[int.Parse(skillSparepart)].Using = true;
+            // An empty index: no skill was in use at save time.
+            if (skillSparepart != string.Empty)
+                pieceSkill[int.Parse(skillSparepart)].Using = true;
         }
 
         // Passes the parts string and the skill index together as "parts=skill", the same form

@@ -1,5 +1,6 @@
 // Stand-in for the Facebook SDK for Unity: no network; the signed-in account is GAME_FB_ACCOUNT
-// ("id;name;email", unset: login is cancelled) and every dialog answers its callback at once.
+// ("id;name;email", unset: login is cancelled); login and Graph queries answer on the next frame,
+// every other dialog at once.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -89,12 +90,20 @@ namespace Facebook.Unity
             string setting = Environment.GetEnvironmentVariable("GAME_FB_ACCOUNT");
             if (string.IsNullOrEmpty(setting))
             {
-                callback?.Invoke(Result.Of(new Dictionary<string, object> { { "cancelled", true } }, true));
+                Later(() => callback?.Invoke(Result.Of(new Dictionary<string, object> { { "cancelled", true } }, true)));
                 return;
             }
             account = (setting + ";;").Split(';');
             AccessToken.CurrentAccessToken = new AccessToken { UserId = account[0] };
-            callback?.Invoke(Result.Of(new Dictionary<string, object> { { "user_id", account[0] }, { "access_token", "token-" + account[0] } }));
+            Later(() => callback?.Invoke(Result.Of(new Dictionary<string, object> { { "user_id", account[0] }, { "access_token", "token-" + account[0] } })));
+        }
+
+        // Runs the answer at the start of the next frame, as the SDK answers after its request.
+        private static void Later(Action answer)
+        {
+            Action once = null;
+            once = () => { PlayerLoop.BeforeFrame -= once; answer(); };
+            PlayerLoop.BeforeFrame += once;
         }
 
         public static void LogOut()
@@ -103,7 +112,8 @@ namespace Facebook.Unity
             AccessToken.CurrentAccessToken = null;
         }
 
-        // "/me..." answers the account's id, name and email; a "/picture" query a blank image.
+        // "/me..." answers the account's id, name and email; a "/picture" query an image whose bytes
+        // are the query's text.
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
             Result result;
@@ -111,6 +121,7 @@ namespace Facebook.Unity
             {
                 result = Result.Of(new Dictionary<string, object>());
                 result.Texture = new Texture2D(50, 50);
+                result.Texture.LoadImage(System.Text.Encoding.UTF8.GetBytes(query));
             }
             else if (account == null)
             {
@@ -120,7 +131,7 @@ namespace Facebook.Unity
             {
                 result = Result.Of(new Dictionary<string, object> { { "id", account[0] }, { "name", account[1] }, { "email", account[2] } });
             }
-            callback?.Invoke(result);
+            Later(() => callback?.Invoke(result));
         }
 
         public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "", Uri photoURL = null, FacebookDelegate<IShareResult> callback = null)

@@ -85,6 +85,26 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color = Color.white;
+        public List<UIVertex> vertices = new List<UIVertex>();
+
+        /// <summary>
+        /// Builds the drawn mesh, a quad over the rect, through the object's mesh effects, as the
+        /// canvas does before the first frame is drawn.
+        /// </summary>
+        void Start()
+        {
+            var size = rectTransform ? rectTransform.sizeDelta : new Vector2(2, 2);
+            var vh = new VertexHelper();
+            foreach (var corner in new[] { new Vector3(-size.x, -size.y), new Vector3(-size.x, size.y), new Vector3(size.x, size.y), new Vector3(size.x, -size.y) })
+            {
+                vh.AddVert(new UIVertex { position = corner, color = color });
+            }
+            foreach (var effect in gameObject.GetComponents<BaseMeshEffect>())
+            {
+                effect.ModifyMesh(vh);
+            }
+            vh.GetUIVertexStream(vertices);
+        }
 
         public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
@@ -185,6 +205,7 @@ namespace UnityEngine.UI
 
         public int currentVertCount { get { return verts.Count; } }
 
+        public void AddVert(UIVertex vertex) { verts.Add(vertex); }
         public void PopulateUIVertex(ref UIVertex vertex, int i) { vertex = verts[i]; }
         public void SetUIVertex(UIVertex vertex, int i) { verts[i] = vertex; }
 
