@@ -318,12 +318,16 @@ public static class Scenes
         mapList.AddComponent<GridSnap>();
 
         var ranking = root.AddComponent<RankingController>();
-        ranking.itemRank = Template<ItemRank>(ui, "ItemRank").transform;
+        var rank = Template<ItemRank>(ui, "ItemRank").gameObject;
+        rank.AddComponent<Image>();
+        ranking.itemRank = rank.transform;
         Fill(ranking, ui);
-        ranking.itemRank.gameObject.AddComponent<Image>();
         ranking.spriteTop = new List<Sprite> { new Sprite { name = "Gold" }, new Sprite { name = "Silver" }, new Sprite { name = "Bronze" } };
         var rooms = root.AddComponent<RoomViewerController>();
-        rooms.itemRoom = Template<ItemRoom>(ui, "ItemRoom").transform;
+        var room = Template<ItemRoom>(ui, "ItemRoom").gameObject;
+        room.AddComponent<Image>();
+        room.AddComponent<Button>();
+        rooms.itemRoom = room.transform;
         Fill(rooms, ui);
         var news = Child(ui, "News");
         news.AddComponent<RectTransform>().sizeDelta = new Vector2(800, 30);

@@ -260,13 +260,19 @@ public class MenuController : MonoBehaviour
     }
 
     /// <summary>
-    /// Opens the match in the chosen mode; the match statistics start from zero.
+    /// Opens the match in the chosen mode; the match statistics start from zero. Online, the match
+    /// opens once PhotonManager has found an opponent or given up waiting.
     /// </summary>
     public void CreateGame(int avata, int piece, int color)
     {
         inMove = inPawn = inBishop = inKnight = inRock = inQueen = inChess = inBeChess = 0;
         currentState = SceneState.Intro;
         AudioController.Instance.AudioClick();
+        if (typeGame == TypePlay.Online || typeGame == TypePlay.FakeOnline)
+        {
+            PhotonManager.Instance.FindMatch();
+            return;
+        }
         Fade.Instance.ChangeScene("GameScene");
     }
 

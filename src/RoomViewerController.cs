@@ -118,8 +118,8 @@ public class RoomViewerController : MonoBehaviour
                         }
 
                         // index counts only listed rooms, so buttons stay packed with no gaps for
-                        // skipped rooms.
-                        lstRoom[index].UpdateData(index, level);
+                        // skipped rooms; a row reads its room by the room's place in roomsInfo.
+                        lstRoom[index].UpdateData(System.Array.IndexOf(roomsInfo, room), level);
 
                         index++;
                     }
@@ -133,6 +133,9 @@ public class RoomViewerController : MonoBehaviour
                 item.gameObject.SetActive(false);
             }
         }
+        // Rows left from a longer list are hidden.
+        for (int i = index; i < lstRoom.Count; i++)
+            lstRoom[i].gameObject.SetActive(false);
 
 
     }

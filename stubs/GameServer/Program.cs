@@ -28,6 +28,7 @@ public class GameServer
         endpoints["SelectTop"] = store.SelectTop;
         endpoints["CheckCountry"] = store.CheckCountry;
         endpoints["GetNotification"] = store.GetNotification;
+        endpoints["relay"] = new Relay().Handle;
     }
 
     public static void Main()
@@ -78,6 +79,7 @@ public class GameServer
             }
             context.Response.StatusCode = answer == null ? 404 : 200;
             byte[] body = Encoding.UTF8.GetBytes(answer ?? string.Empty);
+            context.Response.ContentLength64 = body.Length;
             context.Response.OutputStream.Write(body, 0, body.Length);
             context.Response.Close();
         }
