@@ -22,6 +22,7 @@ public class Endpoints
         public Dictionary<string, int[]> Results = new Dictionary<string, int[]>(); // level: Win, Lose, Draw, Surrender, Exp
     }
 
+    // The country of a caller's address; every caller here is on this machine, placed in one.
     const string Country = "US";
 
     readonly Dictionary<string, Player> players = new Dictionary<string, Player>();
