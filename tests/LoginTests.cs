@@ -1,6 +1,4 @@
 using System;
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -17,13 +15,7 @@ namespace Tests
 
         public LoginTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            server = new GameServer(port);
-            server.Start();
-            url = "http://127.0.0.1:" + port;
+            url = Play.StartServer(out server);
             Server(true);
         }
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using Xunit;
 
 namespace Tests
@@ -20,13 +18,7 @@ namespace Tests
 
         public OnlineTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            server = new GameServer(port);
-            server.Start();
-            url = "http://127.0.0.1:" + port;
+            url = Play.StartServer(out server);
             Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
         }
 

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -22,6 +24,20 @@ namespace Tests
             PlayerLoop.Reset();
             SceneManager.LoadScene(scene);
             PlayerLoop.Frame();
+        }
+
+        /// <summary>
+        /// The server stand-in on a free loopback port; gives its address.
+        /// </summary>
+        public static string StartServer(out GameServer server)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            server = new GameServer(port);
+            server.Start();
+            return "http://127.0.0.1:" + port;
         }
 
         public static string Run(params string[] lines)
