@@ -356,8 +356,8 @@ public static class Scenes
         var board = Child(root, "Board");
         var cell = Child(board, "Cell");
         cell.layer = CellLayer;
-        Child(cell, "Guide");
-        Child(cell, "Mark");
+        Child(cell, "Guide").SetActive(false);
+        Child(cell, "Mark").SetActive(false);
         var cellController = Add<CellController>(cell);
         cellController.Cell2D = Child(cell, "Cell2D").AddComponent<SpriteRenderer>();
         cell.AddComponent<BoxCollider>().size = new Vector3(1, 0.2f, 1);

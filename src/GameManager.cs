@@ -1531,12 +1531,14 @@ public class GameManager : Engine
     }
 
     /// <summary>
-    /// Takes back the last move, and the computer's reply with it, then rebuilds the models.
+    /// Two players take back one move, and the side to play moves next. Against the computer the
+    /// player's last move goes back with the reply, and the computer moves again when it is to play.
     /// </summary>
     public void Undo()
     {
+        bool two = MenuController.Instance.typeGame == TypePlay.Two;
         UndoMove();
-        if (SideToPlay() != mySide)
+        if (!two && SideToPlay() != mySide)
             UndoMove();
         foreach (var piece in PieceObj)
         {
@@ -1547,6 +1549,13 @@ public class GameManager : Engine
         CancelMove();
         DragingFrom = -1;
         UpdateBoard();
+        if (two)
+            mySide = SideToPlay();
+        else if (SideToPlay() != mySide)
+        {
+            turnAI = true;
+            ChangeTurn();
+        }
     }
 
     public void CheckMove()
@@ -2034,13 +2043,13 @@ public class GameManager : Engine
         }
         if (key != "RANDOM")
         {
-            ChatController.Instance.AddChat(true, key);
+            ChatController.Instance.AddChat(true, key, -1, false);
         }
         else
         {
             if (UnityEngine.Random.value <= 0.25f)
             {
-                ChatController.Instance.AddChat(true, string.Empty, UnityEngine.Random.Range(1, ChatController.Instance.keyFace.Count));
+                ChatController.Instance.AddChat(true, string.Empty, UnityEngine.Random.Range(1, ChatController.Instance.keyFace.Count), false);
             }
         }
     }

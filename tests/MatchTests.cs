@@ -48,6 +48,7 @@ namespace Tests
         public void GuideShowsTargetsAndComputerAnswers()
         {
             Play.ToMatch("1");
+            Assert.False(Manager.CellsObj[20].GetChild(0).gameObject.activeSelf);
             Play.Run("tap 12");
             Assert.True(Manager.CellsObj[20].GetChild(0).gameObject.activeSelf);
             Assert.True(Manager.CellsObj[28].GetChild(0).gameObject.activeSelf);
@@ -184,6 +185,40 @@ namespace Tests
         }
 
         [Fact]
+        public void UndoForTwoPlayersTakesBackOneMove()
+        {
+            Play.ToMatch("2");
+            Moves(12, 28);
+            Play.Run("call GameManager.Undo", "wait 1");
+            Assert.Equal(FEN.WHITE, Manager.mySide);
+            Moves(12, 28);
+            Moves(52, 36);
+            Moves(6, 21);
+            Play.Run("call GameManager.Undo", "wait 1");
+            Assert.Equal(FEN.WHITE, Manager.mySide);
+            Assert.Contains("Knight", Manager.PieceObj[6].name);
+            Assert.Contains("Pawn", Manager.PieceObj[36].name);
+        }
+
+        /// <summary>
+        /// Playing black: before the player's first move the computer moves again; after it, play
+        /// goes back to the player.
+        /// </summary>
+        [Fact]
+        public void UndoWhenTheComputerMovedFirst()
+        {
+            Play.ToMatch("1", "call MenuController.ChangeColor 1");
+            Play.Run("call GameManager.Undo", "wait 3");
+            Assert.Equal(FEN.BLACK, Manager.SideToPlay());
+            Assert.True(Manager.allowControl);
+            string fen = Manager.GetFen();
+            Moves(52, 36);
+            Play.Run("call GameManager.Undo", "wait 1");
+            Assert.Equal(fen, Manager.GetFen());
+            Assert.True(Manager.allowControl);
+        }
+
+        [Fact]
         public void AutoSaveKeepsTheGame()
         {
             Play.ToMatch("1");
@@ -233,6 +268,8 @@ namespace Tests
             string texts = Play.Run("texts");
             Assert.Contains("Phrase: Hello!", texts);
             Assert.Contains("Phrase: hello", texts);
+            Manager.StartCoroutine(Manager.ComputerChat("FORM_2"));
+            Assert.Equal(2, ChatController.Instance.itemShowFaceClient.parent.childCount);
         }
 
         [Fact]
