@@ -207,7 +207,7 @@ public static class Scenes
         Add<FloatingObject>(Add<TurnOffFloatLand>(floatLand).objectFloat);
         foreach (var map in new[] { sailboat, arena, floatLand })
         {
-            maps.Add(new Map { name = map.name, transform = map.transform, trigerName = "Play", lightColor = Color.white, skyBox = new Material(), sprite = Resources.Load<Sprite>("Flags/US") });
+            maps.Add(new Map { name = map.name, transform = map.transform, trigerName = "Play", lightColor = Color.white, skyBox = new Material(), sprite = new Sprite() });
         }
 
         avatars = new List<Avata>();

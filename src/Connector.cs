@@ -71,7 +71,6 @@ public class Connector : MonoBehaviour
 
     public void UploadData(int state, int count, int exp, bool isCom = false)
     {
-        s = state;
         if (isCom == false)
         {
             Dictionary<string, string> values = new Dictionary<string, string>();
@@ -94,6 +93,8 @@ public class Connector : MonoBehaviour
             values.Add("Exp", exp.ToString());
             StartCoroutine(UploadData(values));
         }
+
+        s = state;
     }
 
     void AfterUpload(bool obj)

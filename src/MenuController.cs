@@ -113,7 +113,7 @@ public class MenuController : MonoBehaviour
         alQueen = ReadInt("Queen");
     }
 
-    void Start()
+    IEnumerator Start()
     {
         UpdateSetting();
         if (AudioController.Instance)
@@ -122,7 +122,7 @@ public class MenuController : MonoBehaviour
         }
         GetCoins(0);
         GetHint(0);
-        StartCoroutine(Connector.Instance.CheckCountry());
+        yield return StartCoroutine(Connector.Instance.CheckCountry());
         if (playerUI)
         {
             // The player is the owner (server side) of the card and of an offline match.

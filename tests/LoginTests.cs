@@ -48,13 +48,13 @@ namespace Tests
         {
             Play.Run("call LoginController.CallRegister", "type LoginController.userID " + user, "type LoginController.passID01 pw",
                 "type LoginController.passID02 " + pass2, "type LoginController.displayName " + user.ToUpper(),
-                "type LoginController.emailID " + email, "call LoginController.Register");
+                "type LoginController.emailID " + email, "call LoginController.Register", "wait 0.5");
             return Show("LoginController.errorContent.text");
         }
 
         static string Login(string user, string pass = "pw")
         {
-            Play.Run("type LoginController.user " + user, "type LoginController.pass " + pass, "call LoginController.Login");
+            Play.Run("type LoginController.user " + user, "type LoginController.pass " + pass, "call LoginController.Login", "wait 0.5");
             return Show("LoginController.errorContent.text");
         }
 
@@ -63,6 +63,7 @@ namespace Tests
             Play.Run("wait 3");
             Assert.Equal("LobbyScene", Play.Run("scene"));
             Play.Run(lines);
+            Play.Run("wait 1");
         }
 
         [Fact]
@@ -110,7 +111,7 @@ namespace Tests
             Lobby();
             Assert.Equal("2", Show("MenuController.hintCount"));
             Server(false);
-            Play.Run("call Fade.ChangeScene Login", "wait 3", "call LoginController.PlayAsGuest");
+            Play.Run("call Fade.ChangeScene Login", "wait 3", "call LoginController.PlayAsGuest", "wait 0.5");
             Assert.Equal("Open", Show("LoginController.warningObj.state"));
             Play.Run("call LoginController.OKWarning");
             Lobby();
@@ -132,7 +133,7 @@ namespace Tests
             Play.Run("call LoginController.LoginFacebook");
             Lobby();
             Assert.Equal("FAY BOOK", Show("PlayerUI.Name.text"));
-            Assert.Equal("US", Show("PlayerUI.Flag.sprite"));
+            Assert.Equal("EN", Show("PlayerUI.Flag.sprite"));
             string avatar = PlayerPrefs.GetString("AVATAR");
             Assert.NotEqual(string.Empty, avatar);
             Assert.Equal("True", PlayerPrefs.GetString("LOADED_AVATAR"));
@@ -189,7 +190,7 @@ namespace Tests
             Assert.Equal("2", Show("RankingController.listRanking.0.Draw"));
             Assert.Equal(exp.ToString(), Show("RankingController.listRanking.0.Exp"));
             Assert.Equal("Gold", Show("ItemRank.rank.sprite"));
-            Assert.Equal("US", Show("ItemRank.flag.sprite"));
+            Assert.Equal("False", Show("ItemRank.flag.gameObject.activeSelf"));
             Assert.Equal("Gold", Show("RankingController.rankUser.sprite"));
         }
 

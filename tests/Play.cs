@@ -22,6 +22,7 @@ namespace Tests
             Environment.SetEnvironmentVariable("GAME_PREFS_DIR", Path.Combine(Path.GetTempPath(), "chess-tests", Guid.NewGuid().ToString("N")));
             Scenes.Register();
             PlayerLoop.Reset();
+            LoginController.isSyncing = false;      // a new launch has no sync in progress
             SceneManager.LoadScene(scene);
             PlayerLoop.Frame();
         }

@@ -22,8 +22,9 @@ public class Endpoints
         public Dictionary<string, int[]> Results = new Dictionary<string, int[]>(); // level: Win, Lose, Draw, Surrender, Exp
     }
 
-    // The country of a caller's address; every caller here is on this machine, placed in one.
-    const string Country = "US";
+    // The country of a caller's address. Callers reach 127.0.0.1 only, and a location lookup can't
+    // place a loopback address.
+    const string Country = "Unknown";
 
     readonly Dictionary<string, Player> players = new Dictionary<string, Player>();
     readonly List<string> news;
@@ -176,7 +177,7 @@ public class Endpoints
         return text.ToString();
     }
 
-    // Loopback has no place: every player is given one code, shown as a flag in the top list.
+    // The lookup's answer is kept in the player's record, for the top list.
     public string CheckCountry(Dictionary<string, string> form)
     {
         Get(Field(form, "UserID")).Country = Country;

@@ -188,13 +188,15 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// The request is made before the constructor returns: GET, or a multipart/form-data POST with a form.
+    /// The request is made before the constructor returns: GET, or a multipart/form-data POST with a form;
+    /// isDone turns true from the next frame on, as the engine hands the answer over on a later frame.
     /// "http://game-server.example" stands for GAME_SERVER_URL; on any failure text is empty and error is set.
     /// </summary>
     public class WWW
     {
         const string Server = "http://game-server.example";
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+        readonly int frame = Time.frameCount;
 
         public WWW(string url) : this(url, null) { }
 
@@ -236,7 +238,7 @@ namespace UnityEngine
             }
         }
 
-        public bool isDone { get { return true; } }
+        public bool isDone { get { return Time.frameCount > frame; } }
         public string text { get; private set; }
         public byte[] bytes { get; private set; }
         public string error { get; private set; }

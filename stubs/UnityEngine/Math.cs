@@ -369,11 +369,11 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Seeded, so a run repeats; PlayerLoop.Reset seeds it again.
+    /// Seeded from the clock at each launch; PlayerLoop.Reset seeds it with 1, so a test repeats.
     /// </summary>
     public static class Random
     {
-        static System.Random rng = new System.Random(1);
+        static System.Random rng = new System.Random(Environment.TickCount);
 
         internal static void Reset() { rng = new System.Random(1); }
 
