@@ -297,7 +297,6 @@ public static class Scenes
         menu.playerUI = Add<PlayerUI>(Child(ui, "PlayerUI"));
         menu.playerUI.isSever = true;
         Fill(menu, ui);
-        Wire(menu);
         menu.rewardMonthObj.AddComponent<Animator>();
         menu.rewardMonthObj.SetActive(false);
 

@@ -8,8 +8,6 @@ using UnityEngine;
 public class ADSController : MonoBehaviour
 {
     public static ADSController Instance;
-    // Only AdMob is served; the Chartboost SDK is not part of the game.
-    public ADSType type = ADSType.Admob;
     public string interstitialId = "ca-app-pub-interstitial";
     private InterstitialAd interstitial;
     private AdsState state;
@@ -26,8 +24,6 @@ public class ADSController : MonoBehaviour
 
     public void ShowInterstitial()
     {
-        if (type != ADSType.Admob)
-            return;
         if (state == AdsState.Loaded)
         {
             interstitial.Show();

@@ -94,7 +94,9 @@ public abstract class Engine : MonoBehaviour
     static readonly long[] Zobrist = new long[15 * 64 + 16 + 65 + 1];
     const int ZCastle = 15 * 64, ZEp = ZCastle + 16, ZSide = ZEp + 65;
 
-    // Undo record of one played move
+    /// <summary>
+    /// Undo record of one played move.
+    /// </summary>
     struct Undo
     {
         public int move, captured, castle, ep, half;
@@ -297,7 +299,9 @@ public abstract class Engine : MonoBehaviour
     #endregion
 
     #region Board
-    // Changes one cell, keeping the hash and the king squares in step
+    /// <summary>
+    /// Changes one cell, keeping the hash and the king squares in step.
+    /// </summary>
     void Put(int sq, int p)
     {
         hash ^= Zobrist[board[sq] * 64 + sq] ^ Zobrist[p * 64 + sq];
@@ -308,7 +312,9 @@ public abstract class Engine : MonoBehaviour
         }
     }
 
-    // The cell df files and dr ranks away, or -1 off the board
+    /// <summary>
+    /// The cell df files and dr ranks away, or -1 off the board.
+    /// </summary>
     static int Step(int sq, int df, int dr)
     {
         int f = (sq & 7) + df, r = (sq >> 3) + dr;
@@ -353,7 +359,9 @@ public abstract class Engine : MonoBehaviour
         return false;
     }
 
-    // Plays a pseudo-legal move; false (and nothing changed) when it leaves the king in check
+    /// <summary>
+    /// Plays a pseudo-legal move; false (and nothing changed) when it leaves the king in check.
+    /// </summary>
     bool Make(int m)
     {
         int from = Move.GetFrom(m), to = Move.GetTo(m), p = board[from];
@@ -415,7 +423,9 @@ public abstract class Engine : MonoBehaviour
         hash = u.hash;
     }
 
-    // Castling rights kept when a move starts or ends on this cell
+    /// <summary>
+    /// Castling rights kept when a move starts or ends on this cell.
+    /// </summary>
     static int CastleMask(int sq)
     {
         return sq == 0 ? ~2 : sq == 7 ? ~1 : sq == 4 ? ~3 : sq == 56 ? ~8 : sq == 63 ? ~4 :
@@ -430,8 +440,10 @@ public abstract class Engine : MonoBehaviour
         moves[ply][n++].score = score;
     }
 
-    // Pseudo-legal moves of the side to play into moves[ply]; captures and their
-    // MVV-LVA scores only when caps is set
+    /// <summary>
+    /// Pseudo-legal moves of the side to play into moves[ply]; captures and their
+    /// MVV-LVA scores only when caps is set.
+    /// </summary>
     int Generate(int ply, bool caps)
     {
         if (moves[ply] == null)
@@ -523,7 +535,9 @@ public abstract class Engine : MonoBehaviour
         return n;
     }
 
-    // A pawn move, as four promotions when it reaches the last rank
+    /// <summary>
+    /// A pawn move, as four promotions when it reaches the last rank.
+    /// </summary>
     void AddPawn(int ply, ref int n, int m, int score)
     {
         int rank = Move.GetTo(m) >> 3;
@@ -538,7 +552,9 @@ public abstract class Engine : MonoBehaviour
         }
     }
 
-    // Plays the legal move from-to (a promotion to PromoteTo) and returns it, or returns 0
+    /// <summary>
+    /// Plays the legal move from-to (a promotion to PromoteTo) and returns it, or returns 0.
+    /// </summary>
     int FindMove(int from, int to)
     {
         int n = Generate(0, false), promo = (int)PromoteTo - 2;
@@ -655,7 +671,9 @@ public abstract class Engine : MonoBehaviour
         return alpha;
     }
 
-    // Captures only, until the position is quiet
+    /// <summary>
+    /// Captures only, until the position is quiet.
+    /// </summary>
     int Quiesce(int alpha, int beta, int ply)
     {
         nodes++;
@@ -690,7 +708,9 @@ public abstract class Engine : MonoBehaviour
         return alpha;
     }
 
-    // Swaps the best scored of the remaining moves to index i and returns it
+    /// <summary>
+    /// Swaps the best scored of the remaining moves to index i and returns it.
+    /// </summary>
     int PickNext(int ply, int i, int n)
     {
         var list = moves[ply];
@@ -708,7 +728,9 @@ public abstract class Engine : MonoBehaviour
         return list[i].move;
     }
 
-    // The position already occurred since the last capture or pawn move
+    /// <summary>
+    /// The position already occurred since the last capture or pawn move.
+    /// </summary>
     bool Repeated()
     {
         for (int i = history.Count - 2; i >= 0 && i >= history.Count - half; i -= 2)

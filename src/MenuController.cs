@@ -1,8 +1,6 @@
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Level codes of the lobby, stored in lvOnline and in the room property "e".
@@ -58,7 +56,6 @@ public class MenuController : MonoBehaviour
     public bool audioBack, audioAc, reduceEf, guideMove, map2D, autoSave, usingDpad;
     [HideInInspector]
     public float volumeBack, volumeAc;
-    public Toggle togBGAudio, togACAudio, togReduceEf, togShowGuide, tog2DMap, togAutoSave, togUsingDpad;
 
     [Header("Coin and hint")]
     [HideInInspector]
@@ -77,7 +74,6 @@ public class MenuController : MonoBehaviour
     public Light sunLight;
     public Animator shopMess;
     public PlayerUI playerUI;
-    private bool wasUpdate = false;     //Setting toggles are filled
 
     void Awake()
     {
@@ -115,7 +111,6 @@ public class MenuController : MonoBehaviour
 
     IEnumerator Start()
     {
-        UpdateSetting();
         if (AudioController.Instance)
         {
             AudioController.Instance.UpdateData();
@@ -139,39 +134,6 @@ public class MenuController : MonoBehaviour
     }
 
     #region Setting
-    void UpdateSetting()
-    {
-        togBGAudio.isOn = audioBack;
-        togACAudio.isOn = audioAc;
-        togReduceEf.isOn = reduceEf;
-        togShowGuide.isOn = guideMove;
-        tog2DMap.isOn = map2D;
-        togAutoSave.isOn = autoSave;
-        togUsingDpad.isOn = usingDpad;
-        wasUpdate = true;
-    }
-
-    /// <summary>
-    /// The lobby's setting toggles call this once UpdateSetting has filled them; the values are
-    /// saved at once.
-    /// </summary>
-    public void ChangeSetting()
-    {
-        if (!wasUpdate)
-        {
-            return;
-        }
-        audioBack = togBGAudio.isOn;
-        audioAc = togACAudio.isOn;
-        reduceEf = togReduceEf.isOn;
-        guideMove = togShowGuide.isOn;
-        map2D = tog2DMap.isOn;
-        autoSave = togAutoSave.isOn;
-        usingDpad = togUsingDpad.isOn;
-        SaveSetting();
-        AudioController.Instance.UpdateData();
-    }
-
     public void SaveSetting()
     {
         PlayerPrefs.SetString("AUDIO_BG", BoolConvert(audioBack));

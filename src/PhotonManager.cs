@@ -47,7 +47,9 @@ public class PhotonManager : MonoBehaviour
         PhotonNetwork.ConnectUsingSettings("1.0");
     }
 
-    // The lobby's watch list is filled when it opens and after each change of the rooms.
+    /// <summary>
+    /// The lobby's watch list is filled when it opens and after each change of the rooms.
+    /// </summary>
     void Update()
     {
         var rooms = RoomViewerController.Instance;
@@ -109,8 +111,10 @@ public class PhotonManager : MonoBehaviour
         Fade.Instance.ChangeScene("GameScene");
     }
 
-    // A viewer opens the match at once, the room's buffered data and moves coming before the
-    // scene. A player who joins sends its data; the master does when the other comes.
+    /// <summary>
+    /// A viewer opens the match at once, the room's buffered data and moves coming before the
+    /// scene. A player who joins sends its data; the master does when the other comes.
+    /// </summary>
     void OnJoinedRoom()
     {
         if (MenuController.Instance.typeGame == TypePlay.Viewer)
@@ -137,7 +141,9 @@ public class PhotonManager : MonoBehaviour
         view.RPC("RpcSparepart", PhotonTargets.OthersBuffered, MenuController.Instance.owedSparepart, SelectPlayerController.Instance.strMyAvatar, PhotonNetwork.player.ID, PhotonNetwork.isMasterClient);
     }
 
-    // The other player's data opens the match. A viewer takes the master's (white) as near side.
+    /// <summary>
+    /// The other player's data opens the match. A viewer takes the master's (white) as near side.
+    /// </summary>
     [PunRPC]
     void RpcSparepart(string[] data, string avatar, int sender, bool master)
     {
@@ -174,7 +180,9 @@ public class PhotonManager : MonoBehaviour
         Fade.Instance.ChangeScene("GameScene");
     }
 
-    // A viewer replays the moves made before its board was built (hisMove).
+    /// <summary>
+    /// A viewer replays the moves made before its board was built (hisMove).
+    /// </summary>
     [PunRPC]
     void RpcMove(int from, int to, int promote)
     {
@@ -187,7 +195,9 @@ public class PhotonManager : MonoBehaviour
         moves.Enqueue(new[] { from, to, promote });
     }
 
-    // The opponent leaving during the match counts as its surrender.
+    /// <summary>
+    /// The opponent leaving during the match counts as its surrender.
+    /// </summary>
     void OnPhotonPlayerDisconnected(PhotonPlayer player)
     {
         if (playing && player.ID == opponent)
@@ -204,7 +214,9 @@ public class PhotonManager : MonoBehaviour
         PhotonNetwork.JoinRoom(roomName);
     }
 
-    // The board ended the match on this side, the side to move; the other side is told.
+    /// <summary>
+    /// The board ended the match on this side, the side to move; the other side is told.
+    /// </summary>
     public void GameOver()
     {
         if (playing)

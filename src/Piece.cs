@@ -56,7 +56,7 @@ public enum AttackType {
 
 #region Piece
 /// <summary>
-/// A piece model on the board. With no animation clips the move runs from code: turn, move (and
+/// A piece model on the board. Its move runs from code: turn, move (and
 /// on a capture attack), then GameManager.OnMoveComplete.
 /// </summary>
 public class Piece : MonoBehaviour

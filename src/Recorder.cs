@@ -1,17 +1,14 @@
-using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// Records the match for sharing. No screen recorder exists here: it keeps what one would (recording
-/// or not, the recorded length) and hands the last recording to the device's share sheet.
+/// Records the match on the device's screen recorder and hands the last recording to the share
+/// sheet.
 /// </summary>
 public class Recorder : MonoBehaviour
 {
     public static Recorder Instance;
-    public bool isRecording;
-    public float recordedLength;
-    public string lastRecord;
-    float startTime;
+    bool isRecording;
+    string lastRecord;
 
     void Awake()
     {
@@ -21,7 +18,7 @@ public class Recorder : MonoBehaviour
     public void StartRecord()
     {
         isRecording = true;
-        startTime = Time.time;
+        ScreenRecorder.StartRecording();
     }
 
     public void StopRecord()
@@ -29,8 +26,7 @@ public class Recorder : MonoBehaviour
         if (!isRecording)
             return;
         isRecording = false;
-        recordedLength = Time.time - startTime;
-        lastRecord = Path.Combine(Application.persistentDataPath, "match.mp4");
+        lastRecord = ScreenRecorder.StopRecording();
     }
 
     public void ShareRecord()

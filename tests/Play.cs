@@ -17,9 +17,15 @@ namespace Tests
     /// </summary>
     public static class Play
     {
-        public static void Start(string scene = "Trademark")
+        /// <summary>
+        /// restart: the same device again, with the PlayerPrefs it kept.
+        /// </summary>
+        public static void Start(string scene = "Trademark", bool restart = false)
         {
-            Environment.SetEnvironmentVariable("GAME_PREFS_DIR", Path.Combine(Path.GetTempPath(), "chess-tests", Guid.NewGuid().ToString("N")));
+            if (!restart)
+            {
+                Environment.SetEnvironmentVariable("GAME_PREFS_DIR", Path.Combine(Path.GetTempPath(), "chess-tests", Guid.NewGuid().ToString("N")));
+            }
             Scenes.Register();
             PlayerLoop.Reset();
             LoginController.isSyncing = false;      // a new launch has no sync in progress
@@ -49,9 +55,9 @@ namespace Tests
         /// <summary>
         /// From the splash to the lobby as a guest with no server.
         /// </summary>
-        public static void ToLobby()
+        public static void ToLobby(bool restart = false)
         {
-            Start();
+            Start("Trademark", restart);
             Run("wait 7", "call LoginController.PlayAsGuest", "wait 3");
         }
 

@@ -6,8 +6,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The start: splash, guest login with no server, lobby settings, and the match opening in
-    /// each offline mode.
+    /// The start: splash, guest login with no server, settings kept over a restart, and the match
+    /// opening in each offline mode.
     /// </summary>
     public class StartTests
     {
@@ -30,11 +30,12 @@ namespace Tests
         }
 
         [Fact]
-        public void SettingsAreSavedAndReadBack()
+        public void SettingsChangedInAMatchAreReadBackAfterARestart()
         {
-            Play.ToLobby();
-            Play.Run("toggle MenuController.togReduceEf on", "toggle MenuController.togShowGuide off");
-            Play.Run("call Fade.ChangeScene LobbyScene", "wait 3");
+            Play.ToMatch("1");
+            Play.Run("call GameManager.FastSetting true", "toggle GameManager.togReduceEf on", "toggle GameManager.togShowGuide off",
+                "call GameManager.FastSetting false");
+            Play.ToLobby(true);
             Assert.Equal("MenuController.reduceEf = True", Play.Run("show MenuController.reduceEf"));
             Assert.Equal("MenuController.guideMove = False", Play.Run("show MenuController.guideMove"));
         }
