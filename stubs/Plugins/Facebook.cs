@@ -15,9 +15,7 @@ namespace Facebook.Unity
 
     public enum HttpMethod
     {
-        GET,
-        POST,
-        DELETE
+        GET
     }
 
     public interface IResult
@@ -49,12 +47,6 @@ namespace Facebook.Unity
         {
             return new Result { ResultDictionary = data, RawResult = MiniJSON.Json.Serialize(data), Cancelled = cancelled, Error = error };
         }
-    }
-
-    public class AccessToken
-    {
-        public static AccessToken CurrentAccessToken { get; internal set; }
-        public string UserId { get; internal set; }
     }
 
     public static class AppEventName
@@ -94,7 +86,6 @@ namespace Facebook.Unity
                 return;
             }
             account = (setting + ";;").Split(';');
-            AccessToken.CurrentAccessToken = new AccessToken { UserId = account[0] };
             Later(() => callback?.Invoke(Result.Of(new Dictionary<string, object> { { "user_id", account[0] }, { "access_token", "token-" + account[0] } })));
         }
 
@@ -109,7 +100,6 @@ namespace Facebook.Unity
         public static void LogOut()
         {
             account = null;
-            AccessToken.CurrentAccessToken = null;
         }
 
         // "/me..." answers the account's id, name and email; a "/picture" query an image whose bytes

@@ -6,20 +6,12 @@ namespace GoogleMobileAds.Api
 {
     public enum AdPosition
     {
-        Top,
-        Bottom,
-        TopLeft,
-        TopRight,
-        BottomLeft,
-        BottomRight,
-        Center
     }
 
     public class AdSize { }
 
     public class AdFailedToLoadEventArgs : EventArgs
     {
-        public string Message { get; set; }
     }
 
     public class CustomNativeEventArgs : EventArgs { }
@@ -35,11 +27,6 @@ namespace GoogleMobileAds.Api
         }
     }
 
-    public static class MobileAds
-    {
-        public static void Initialize(string appId) { }
-    }
-
     public class InterstitialAd
     {
         // Interstitials shown so far, by all instances.
@@ -48,9 +35,6 @@ namespace GoogleMobileAds.Api
 
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
-        public event EventHandler<EventArgs> OnAdOpening;
-        public event EventHandler<EventArgs> OnAdClosed;
-        public event EventHandler<EventArgs> OnAdLeavingApplication;
 
         public InterstitialAd(string adUnitId) { }
 
@@ -60,11 +44,6 @@ namespace GoogleMobileAds.Api
             OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
 
-        public bool IsLoaded()
-        {
-            return loaded;
-        }
-
         // A shown ad is used up, as on a device: load again before the next show.
         public void Show()
         {
@@ -72,8 +51,6 @@ namespace GoogleMobileAds.Api
                 return;
             loaded = false;
             ShowCount++;
-            OnAdOpening?.Invoke(this, EventArgs.Empty);
-            OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
 
         public void Destroy()

@@ -8,18 +8,12 @@ public class OneSignal
     public enum LOG_LEVEL
     {
         NONE,
-        FATAL,
-        ERROR,
-        WARN,
-        INFO,
-        DEBUG,
         VERBOSE
     }
 
     public enum OSInFocusDisplayOption
     {
         None,
-        InAppAlert,
         Notification
     }
 

@@ -92,7 +92,6 @@ namespace UnityEngine
         }
 
         public string text { get { return new StreamReader(new MemoryStream(data), Encoding.UTF8).ReadToEnd(); } }
-        public byte[] bytes { get { return data; } }
     }
 
     /// <summary>

@@ -38,11 +38,6 @@ namespace UnityEngine
             return (T)Clone(original, null, false, false, Vector3.zero, Quaternion.identity);
         }
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return Instantiate(original, parent, false);
-        }
-
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
         {
             return (T)Clone(original, parent, worldPositionStays, false, Vector3.zero, Quaternion.identity);
@@ -268,11 +263,6 @@ namespace UnityEngine
 
         public int layer;
         public string tag = "Untagged";
-
-        /// <summary>
-        /// Every live game object, inactive ones too (for the host).
-        /// </summary>
-        public static IEnumerable<GameObject> All { get { return all.ToArray(); } }
 
         public GameObject(string name, params Type[] components)
         {
@@ -553,10 +543,6 @@ namespace UnityEngine
             PlayerLoop.invokes.Add(Tuple.Create(this, methodName, Time.timeD + time));
         }
 
-        public void CancelInvoke() { PlayerLoop.invokes.RemoveAll(i => i.Item1 == this); }
-
-        public void CancelInvoke(string methodName) { PlayerLoop.invokes.RemoveAll(i => i.Item1 == this && i.Item2 == methodName); }
-
         public static void print(object message) { Debug.Log(message); }
     }
 
@@ -668,8 +654,6 @@ namespace UnityEngine
             gameObject.components[0] = n;
             destroyed = true;
         }
-
-        public void LookAt(Transform target) { LookAt(target.position); }
 
         public void LookAt(Vector3 worldPosition)
         {

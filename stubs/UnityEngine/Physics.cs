@@ -6,20 +6,13 @@ using System.Linq;
 namespace UnityEngine
 {
     /// <summary>
-    /// The host sets mousePosition and axes, and taps: Tap makes the next frame report button 0 down
-    /// at that point and the frame after it up.
+    /// The host sets mousePosition.
     /// </summary>
     public static class Input
     {
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-        static Vector3? tap;
-        static int phase;
 
         public static Vector3 mousePosition { get; set; }
-
-        public static void Tap(Vector3 screenPosition) { tap = screenPosition; }
-
-        public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
 
         public static float GetAxis(string axisName)
         {
@@ -27,26 +20,9 @@ namespace UnityEngine
             return axes.TryGetValue(axisName, out v) ? v : 0;
         }
 
-        public static bool GetMouseButtonDown(int button) { return button == 0 && phase == 1; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && phase == 2; }
-        public static bool GetMouseButton(int button) { return button == 0 && phase == 1; }
-
-        internal static void NextFrame()
-        {
-            phase = phase == 1 ? 2 : 0;
-            if (phase == 0 && tap.HasValue)
-            {
-                mousePosition = tap.Value;
-                tap = null;
-                phase = 1;
-            }
-        }
-
         internal static void Reset()
         {
             axes.Clear();
-            tap = null;
-            phase = 0;
             mousePosition = Vector3.zero;
         }
     }
@@ -65,7 +41,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
         public float distance;
 
         public Transform transform { get { return collider == null ? null : collider.transform; } }
@@ -184,7 +159,7 @@ namespace UnityEngine
                 }
                 if (near <= far && near < hitInfo.distance)
                 {
-                    hitInfo = new RaycastHit { collider = box, distance = near, point = ray.origin + ray.direction * near };
+                    hitInfo = new RaycastHit { collider = box, distance = near };
                 }
             }
             if (hitInfo.collider == null)

@@ -29,7 +29,6 @@ namespace UnityEngine
         public static void Frame()
         {
             BeforeFrame?.Invoke();
-            Input.NextFrame();
             Time.Advance();
             foreach (var b in behaviours.ToArray())
             {

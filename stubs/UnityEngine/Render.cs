@@ -40,7 +40,6 @@ namespace UnityEngine
     /// </summary>
     public sealed class AudioSource : Behaviour
     {
-        public AudioClip clip;
         public bool mute;
         public float volume = 1;
         bool playing;
@@ -84,8 +83,7 @@ namespace UnityEngine
 
     public enum FilterMode
     {
-        Point,
-        Bilinear
+        Point
     }
 
     public enum TextureWrapMode
@@ -157,11 +155,10 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture;
-        public Rect rect;
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, name = texture.name };
+            return new Sprite { texture = texture, name = texture.name };
         }
     }
 

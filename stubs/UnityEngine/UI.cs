@@ -22,7 +22,6 @@ namespace UnityEngine
     public enum FontStyle
     {
         Normal,
-        Bold,
         Italic
     }
 
@@ -43,31 +42,13 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-
-    public class UnityEvent
-    {
-        readonly List<UnityAction> calls = new List<UnityAction>();
-
-        public void AddListener(UnityAction call) { calls.Add(call); }
-        public void RemoveAllListeners() { calls.Clear(); }
-
-        public void Invoke()
-        {
-            foreach (var c in calls.ToArray())
-            {
-                c();
-            }
-        }
-    }
 
     public class UnityEvent<T0>
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-        public void RemoveAllListeners() { calls.Clear(); }
 
         public void Invoke(T0 arg0)
         {
@@ -138,7 +119,6 @@ namespace UnityEngine.UI
 
     public class Button : Selectable
     {
-        public UnityEvent onClick = new UnityEvent();
     }
 
     /// <summary>
