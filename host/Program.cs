@@ -36,6 +36,7 @@ public static class Program
                 Console.WriteLine("error: " + (e.InnerException ?? e).Message);
             }
         }
+        Application.Close();
     }
 
     /// <summary>
@@ -60,6 +61,8 @@ public static class Program
                 return "ok";
             case "tap":
                 return Tap(int.Parse(arg));
+            case "drag":
+                return Drag(float.Parse(arg, CultureInfo.InvariantCulture), rest);
             case "wait":
                 PlayerLoop.Run(float.Parse(arg, CultureInfo.InvariantCulture));
                 return "ok";
@@ -191,6 +194,25 @@ public static class Program
         Input.mousePosition = Camera.main.WorldToScreenPoint(manager.CellsObj[cell].position);
         manager.CheckUserInput();
         PlayerLoop.Frame();
+        return "ok";
+    }
+
+    /// <summary>
+    /// The pointer moves dx along x during one frame; a named handler (Component.Method) is called
+    /// in that frame, as an EventTrigger's Drag entry would call it.
+    /// </summary>
+    static string Drag(float dx, string handler)
+    {
+        Input.SetAxis("Mouse X", dx);
+        if (handler == string.Empty)
+        {
+            PlayerLoop.Frame();
+        }
+        else
+        {
+            Call(handler, string.Empty);
+        }
+        Input.SetAxis("Mouse X", 0);
         return "ok";
     }
 }

@@ -1536,6 +1536,8 @@ public class GameManager : Engine
     /// </summary>
     public void Undo()
     {
+        if (!allowControl)
+            return;
         bool two = MenuController.Instance.typeGame == TypePlay.Two;
         UndoMove();
         if (!two && SideToPlay() != mySide)

@@ -185,6 +185,16 @@ namespace Tests
         }
 
         [Fact]
+        public void UndoWhileTheComputerRepliesIsIgnored()
+        {
+            Play.ToMatch("1");
+            Play.Run("tap 12", "tap 28", "wait 0.8", "call GameManager.Undo", "wait 4");
+            Assert.NotNull(Manager.PieceObj[28]);
+            Moves(11, 27);
+            Assert.Contains("Pawn", Manager.PieceObj[27].name);
+        }
+
+        [Fact]
         public void UndoForTwoPlayersTakesBackOneMove()
         {
             Play.ToMatch("2");
@@ -279,6 +289,14 @@ namespace Tests
             Play.Run("call GameManager.FastSetting true", "toggle GameManager.tog2DMap on", "call GameManager.LockCamera");
             Assert.True(Manager.camera2D.gameObject.activeSelf);
             Assert.False(CameraController.Instance.lockCamera);
+            var camera = CameraController.Instance.transform;
+            Vector3 seen = camera.position;
+            Play.Run("drag 5");
+            Assert.NotEqual(seen, camera.position);
+            Play.Run("call GameManager.LockCamera");
+            seen = camera.position;
+            Play.Run("drag 5");
+            Assert.Equal(seen, camera.position);
             Assert.Equal("RANK: ?", Manager.enemyRank.text);
             Play.Run("call GameManager.FastSetting false");
             Assert.Equal("ok\nok\nLobbyScene", Play.Run("call GameManager.BackToMenu", "wait 3", "scene"));

@@ -130,6 +130,16 @@ namespace Tests
         }
 
         [Fact]
+        public void AnOpponentWhoseGameClosesLoses()
+        {
+            var black = Matched();
+            black.process.StandardInput.Close();
+            black.process.WaitForExit();
+            Play.Run("wait 1");
+            Assert.Equal("Your opponent surrendered", DialogOver.Instance.titleOver.text);
+        }
+
+        [Fact]
         public void WithNoOpponentTheComputerPlaysUnderAName()
         {
             Play.ToLobby();

@@ -32,6 +32,7 @@ public static class PhotonNetwork
     static PhotonNetwork()
     {
         PlayerLoop.BeforeFrame += Service;
+        Application.quitting += () => Send("leave");     // the others see this player leave
     }
 
     public static bool connected { get; private set; }

@@ -283,6 +283,16 @@ namespace UnityEngine
             Debug.Log("Application.Quit");
         }
 
+        /// <summary>
+        /// Raised as the player closes: the host calls Close when its input ends or after Quit.
+        /// </summary>
+        public static event Action quitting;
+
+        public static void Close()
+        {
+            quitting?.Invoke();
+        }
+
         public static void OpenURL(string url)
         {
             lastOpenedURL = url;

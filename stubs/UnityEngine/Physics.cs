@@ -20,6 +20,11 @@ namespace UnityEngine
             return axes.TryGetValue(axisName, out v) ? v : 0;
         }
 
+        public static void SetAxis(string axisName, float value)
+        {
+            axes[axisName] = value;
+        }
+
         internal static void Reset()
         {
             axes.Clear();
