@@ -305,7 +305,7 @@ public class Connector : MonoBehaviour
                     {
                         tempR.IndexAvatar = -2;
                     }
-                    tempR.Code = c[8];
+                    tempR.Code = c.Length > 8 ? c[8] : string.Empty;
                     rank.Add(tempR);
                 }else if(c.Length >= 7)
                 {
@@ -335,7 +335,7 @@ public class Connector : MonoBehaviour
             }           
         }       
 
-        if (callBack != null) callBack(www.text == "Done", rank);
+        if (callBack != null) callBack(www.text != string.Empty, rank);
     }
 
     public IEnumerator CheckCountry()

@@ -344,7 +344,7 @@ public class LoginController : MonoBehaviour
         form.AddField("User", user);
         form.AddField("Pass", pass);
 
-        string url = "http://game-server.example/php/LoginSync.php";
+        string url = "https://game-server.example/php/LoginSync.php";
 
         WWW www = new WWW(url, form);
 
@@ -733,7 +733,7 @@ public class LoginController : MonoBehaviour
         form.AddField("Pass", pass);
         form.AddField("Email", email);
 
-        string url = "http://game-server.example/php/Register.php";
+        string url = "https://game-server.example/php/Register.php";
 
         WWW www = new WWW(url, form);
 
@@ -901,6 +901,7 @@ public class LoginController : MonoBehaviour
         result.Apply();
 
         RenderTexture.active = null;
+        RenderTexture.ReleaseTemporary(rt);
 
         return result;
     }
@@ -982,6 +983,7 @@ public class LoginController : MonoBehaviour
         result.Apply();
 
         RenderTexture.active = null;
+        RenderTexture.ReleaseTemporary(rt);
 
         return result;
     }

@@ -187,6 +187,10 @@ namespace Tests
             Assert.Equal("0", LoginController.ReadString("EXP"));
             Play.Run("call GameManager.BackMenu");
             Lobby("call RankingController.GetTop b");
+            bool listed = false;
+            Connector.Instance.StartCoroutine(Connector.Instance.GetTop(25, "b", (ok, rows) => listed = ok));
+            Play.Run("wait 0.5");
+            Assert.True(listed);
             Assert.Equal("2", Show("RankingController.listRanking.0.Draw"));
             Assert.Equal(exp.ToString(), Show("RankingController.listRanking.0.Exp"));
             Assert.Equal("Gold", Show("ItemRank.rank.sprite"));

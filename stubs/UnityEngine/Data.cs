@@ -189,11 +189,12 @@ namespace UnityEngine
     /// <summary>
     /// The request is made before the constructor returns: GET, or a multipart/form-data POST with a form;
     /// isDone turns true from the next frame on, as the engine hands the answer over on a later frame.
-    /// "http://game-server.example" stands for GAME_SERVER_URL; on any failure text is empty and error is set.
+    /// The game server's host, game-server.example (http or https), stands for GAME_SERVER_URL; on any
+    /// failure text is empty and error is set.
     /// </summary>
     public class WWW
     {
-        const string Server = "http://game-server.example";
+        const string Server = "game-server.example";
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         readonly int frame = Time.frameCount;
 
@@ -204,7 +205,8 @@ namespace UnityEngine
             text = string.Empty;
             bytes = new byte[0];
             string target = url;
-            if (url.StartsWith(Server))
+            Uri uri;
+            if (Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.Host == Server)
             {
                 string server = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
                 if (string.IsNullOrEmpty(server))
@@ -212,7 +214,7 @@ namespace UnityEngine
                     error = "Cannot resolve destination host";
                     return;
                 }
-                target = server.TrimEnd('/') + url.Substring(Server.Length);
+                target = server.TrimEnd('/') + uri.PathAndQuery;
             }
             try
             {
