@@ -174,7 +174,7 @@ public class ItemShop : MonoBehaviour
 			{
 				spc.TrySparepart(i, j);
 			}
-			UpdateData(spc, i, j, isSkill);
+			UpdateData(spc, i, j, isSkill, true);
 			SelectPlayerController.Instance.ReUpdate();
 		}
 	}
@@ -188,7 +188,7 @@ public class ItemShop : MonoBehaviour
 				if (spc.CheckPrice(i, j))
 				{
 					spc.BuySparepart(i, j);
-					UpdateData(spc, i, j, isSkill);
+					UpdateData(spc, i, j, isSkill, true);
 				}
 				else
 				{
@@ -200,7 +200,7 @@ public class ItemShop : MonoBehaviour
 			else if (spc.CheckSkillPrice(j))
 			{
 				spc.BuySkill(j);
-				UpdateData(spc, i, j, isSkill);
+				UpdateData(spc, i, j, isSkill, true);
 			}
 			else
 			{
@@ -223,7 +223,7 @@ public class ItemShop : MonoBehaviour
 			{
 				spc.UseSkill(j);
 			}
-			UpdateData(spc, i, j, isSkill);
+			UpdateData(spc, i, j, isSkill, true);
 			SelectPlayerController.Instance.ReUpdate();
 		}
 	}

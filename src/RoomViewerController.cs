@@ -33,11 +33,11 @@ public class RoomViewerController : MonoBehaviour
         // Each non-empty line of the NameRoom resource becomes one room name.
         TextAsset txt = Resources.Load("NameRoom") as TextAsset;
 
-        string[] lstString = txt.text.Split('\n');
+        string[] lstString = txt.text.Split('\r', '\n');
 
         foreach (string item in lstString)
         {
-            // A line ending in a carriage return keeps it, as only '\n' is split on.
+            // A "\r\n" line end leaves an empty string between the two, skipped here.
             if (item != string.Empty)
                 roomName.Add(item);
         }

@@ -93,7 +93,7 @@ public class SelectPlayerController : MonoBehaviour
         TextAsset txt = Resources.Load("NameAI") as TextAsset;
 
         // Each non-empty line of the NameAI resource becomes one AI name.
-        string[] lstString = txt.text.Split('\n');
+        string[] lstString = txt.text.Split('\r', '\n');
 
         foreach (string item in lstString)
         {

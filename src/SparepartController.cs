@@ -58,12 +58,9 @@ public class SparepartController : MonoBehaviour
                 for (int j = 0; j < Data[i].Length; j++)
                 {
                     pieceSparepart[i].SparepartItem[j].Owned = MenuController.ConvertBool(Data[i][j].ToString());
-                    if (pieceSparepart[i].CanSee)
-                    {
-                        // Only slots marked CanSee are cleared before the saved index is set, so
-                        // the others keep their inspector Using flags.
-                        pieceSparepart[i].SparepartItem[j].Using = false;
-                    }
+                    // Every slot is cleared before the saved index is set, so one item per slot is
+                    // in use.
+                    pieceSparepart[i].SparepartItem[j].Using = false;
                 }
                 int a = 0;
                 // "x" fails to parse, so an empty slot leaves every item unused.
@@ -330,11 +327,11 @@ public class SparepartController : MonoBehaviour
             GameObject myObject = null;
             GameObject myObject2 = null;
             int a = 0;
-            // The string may hold fewer slots than pieceSparepart. This return exits before
-            // currentSperapart is stored and before turnOffEffect runs.
+            // The string may hold fewer slots than pieceSparepart; a slot it lacks holds no item.
             if (i == me.Length)
             {
-                return;
+                Array.Resize(ref me, i + 1);
+                me[i] = "x";
             }
             if (int.TryParse(me[i].ToString(), out a))
             {

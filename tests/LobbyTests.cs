@@ -48,7 +48,9 @@ namespace Tests
             Assert.Equal("VikingsKingWeapon0(Clone)", mount.GetChild(mount.childCount - 1).name);
             Play.Run("call ItemShop.Buy");
             Assert.Equal("Not enough coins", Row<ItemShop>(0).price.text);
-            Play.Run("call MenuController.GetCoins 150", "call ItemShop.Buy", "call ItemShop.Use", "call ItemShop.OnClick");
+            Play.Run("call MenuController.GetCoins 150", "call ItemShop.Buy", "call ItemShop.Use");
+            Assert.Equal(1, Row<ItemShop>(0).parent.childCount);
+            Play.Run("call ItemShop.OnClick");
             Assert.Equal(0, mount.childCount);
             Play.Run("call ItemShop.OnClick", "call Fade.ChangeScene LobbyScene", "wait 3");
             Row<ItemSide>(1).OnClick();
@@ -98,6 +100,30 @@ namespace Tests
             Assert.Equal(owned0, spc.pieceSparepart[0].SparepartItem[0].Owned);
             Assert.Equal(skillOwned, spc.pieceSkill[0].Owned);
             Assert.Equal(skillUsing, spc.pieceSkill[0].Using);
+        }
+
+        /// <summary>
+        /// Saved parts against the slots a piece has now: two slots added since hold nothing and
+        /// can be tried; the pawn's hidden slot keeps only the saved choice.
+        /// </summary>
+        [Fact]
+        public void SavedPartsFitTheSlotsOfNow()
+        {
+            Play.ToLobby();
+            MenuController.SaveString("KnightsKing", "x;");
+            MenuController.SaveString("DataKnightsKing", "01;");
+            MenuController.SaveString("KnightsPawn", "0;");
+            MenuController.SaveString("DataKnightsPawn", "11;");
+            var king = SelectPlayerController.Instance.SidePiece[0].PieceSet.King.GetComponent<SparepartController>();
+            var slot = king.pieceSparepart[0];
+            king.pieceSparepart.Add(new SparepartPiece { Parent = slot.Parent, SparepartItem = slot.SparepartItem });
+            king.pieceSparepart.Add(new SparepartPiece { Parent = slot.Parent, SparepartItem = slot.SparepartItem });
+            Play.Run("call SelectPlayerController.UpdateShopData 5", "wait 1");
+            Object.FindObjectsOfType<ItemShop>().First(row => row.i == 2).Try();
+            Assert.True(Shop().CheckSperapart(2, 0));
+            Play.Run("call SelectPlayerController.UpdateShopData 0", "wait 1");
+            Shop().SaveSparepart();
+            Assert.Equal("0;", MenuController.ReadString("KnightsPawn"));
         }
 
         [Theory]

@@ -175,6 +175,11 @@ namespace Tests
             black.Run("call GameManager.BackToMenu", "wait 1");
             Play.Run("wait 1");
             Assert.Equal("Your opponent surrendered", DialogOver.Instance.titleOver.text);
+            // The room closed, with only a waiting room left: the viewer's list shows no room.
+            Assert.Equal("ItemRoom.State.text = Unlimit time 2/5", viewer.Run("wait 1", "show ItemRoom.State.text"));
+            black.Run("wait 1", "call MenuController.ChangeTypeGame 3", "call SelectPlayerController.CreateGame", "wait 2");
+            Play.Run("call GameManager.BackToMenu", "wait 1");
+            Assert.Equal("error: no active ItemRoom", viewer.Run("wait 1", "show ItemRoom.State.text"));
         }
     }
 }
