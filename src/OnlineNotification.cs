@@ -41,7 +41,7 @@ public class OnlineNotification : MonoBehaviour {
 		// ND = Số ngày chọn cho gửi thông báo tùy thuộc vào dayofweek
 		remDay = minDate + CountToDate (remDay);
 		// Tìm khoảng thời gian chênh lệch giữa ngày gửi và hiện tại
-		return remDay * 24 * 60 * 60 + SecondOnDate (remDay - 1);
+		return remDay * 24 * 60 * 60 + SecondOnDate ((day + remDay - 1) % 7);
 	}
 
 	// Hàm xác địch số ngày cách từ lúc set
@@ -66,7 +66,8 @@ public class OnlineNotification : MonoBehaviour {
 			ND ++;
 		}
 
-		if(ND == -1){
+		// Nothing allowed from startDay to the week's end: go on from the week's start.
+		if(ND == dayOfWeek.Count - startDay){
 			for (int i = 0; i < startDay-1; i++) {
 				if(dayOfWeek[i].alowRemind){
 					break;

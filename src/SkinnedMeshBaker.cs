@@ -67,6 +67,10 @@ public class SkinnedMeshBaker : MonoBehaviour
             combinedMeshFilter = combinedMeshFilter = combinedMeshObject.AddComponent<MeshFilter>();
             combinedMeshFilter.mesh = new Mesh();
             combinedMeshFilter.mesh.CombineMeshes(combinedMeshDictionary[material].ToArray(), true, true);
+            foreach (CombineInstance baked in combinedMeshDictionary[material])
+            {
+                Destroy(baked.mesh);
+            }
             MeshRenderer combinedMeshRenderer = combinedMeshObject.AddComponent<MeshRenderer>();
             combinedMeshRenderer.material = material;
             if (useShadow)
@@ -83,15 +87,20 @@ public class SkinnedMeshBaker : MonoBehaviour
 	}
 
     /// <summary>
-    /// Hides every MeshRenderer below this object, not only the combined ones, and keeps the
-    /// combined objects instead of destroying them.
+    /// Hides and destroys the combined objects that Freeze made, with their meshes; other
+    /// MeshRenderers below this object, such as rigid parts, stay as they are.
     /// </summary>
     public void UnFreeze()
     {
         MeshRenderer[] allMeshRenderer = GetComponentsInChildren<MeshRenderer>();
         for (int i = 0; i < allMeshRenderer.Length; i++)
         {
-            allMeshRenderer[i].enabled = false;
+            if (allMeshRenderer[i].name.StartsWith("Combined Mesh - "))
+            {
+                allMeshRenderer[i].enabled = false;
+                Destroy(allMeshRenderer[i].GetComponent<MeshFilter>().mesh);
+                Destroy(allMeshRenderer[i].gameObject);
+            }
         }
         SkinnedMeshRenderer[] allSkinnedMeshRenderers = GetComponentsInChildren<SkinnedMeshRenderer>();
         for (int i = 0; i < allSkinnedMeshRenderers.Length; i++)

@@ -78,8 +78,8 @@ namespace Tests
             string path = null, error = null;
             picker.Completed += p => path = p;
             picker.Failed += m => error = m;
-            string log = Logged(() => Play.Run("call Unimgpicker.Show Avatar avatar.png 512"));
-            Assert.Contains("no device for com.kakeragames.unimgpicker.Picker.show", log);
+            Play.Run("call Unimgpicker.Show Avatar avatar.png 512");
+            Assert.Equal("Unimgpicker is not supported on this platform.", error);
             GameObject.Find("Unimgpicker").SendMessage("OnComplete", "avatar.png");
             GameObject.Find("Unimgpicker").SendMessage("OnFailure", "cancelled");
             Assert.Equal(("avatar.png", "cancelled"), (path, error));
@@ -102,14 +102,15 @@ namespace Tests
             float turn = Program.Find("RotateControl").transform.localEulerAngles.y;
             Play.Run("wait 1");
             Assert.NotEqual(turn, Program.Find("RotateControl").transform.localEulerAngles.y);
-            Play.Run("call SelectPlayerController.CreateGame", "wait 3", "toggle GameManager.tog2DMap on", "call SkinnedMeshBaker.Freeze");
+            Play.Run("call SelectPlayerController.CreateGame", "wait 3", "toggle GameManager.tog2DMap on", "call SkinnedMeshBaker.Freeze", "call SkinnedMeshBaker.Freeze");
             Assert.Equal("Pixelation.cam.targetTexture.width = 300\nPixelation.cam.orthographicSize = 4.6875",
                 Play.Run("show Pixelation.cam.targetTexture.width", "show Pixelation.cam.orthographicSize"));
             var gradient = GameManager.Instance.checkTitle.vertices;
             Assert.NotEqual(gradient[0].color.r, gradient[1].color.r);
             var baker = Program.Find("SkinnedMeshBaker").transform;
-            Assert.Contains(baker.Cast<Transform>(), child => child.name.StartsWith("Combined Mesh"));
+            Assert.Single(baker.Cast<Transform>(), child => child.name.StartsWith("Combined Mesh"));
             Assert.False(baker.GetComponentsInChildren<SkinnedMeshRenderer>()[0].enabled);
+            Assert.All(baker.GetComponentsInChildren<MeshRenderer>(), part => Assert.True(part.enabled));
         }
 
         [Fact]

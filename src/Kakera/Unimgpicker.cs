@@ -9,7 +9,11 @@ namespace Kakera
         public event ImageDelegate Completed;
         public event ErrorDelegate Failed;
 
+#if UNITY_ANDROID && !UNITY_EDITOR
         private IPicker picker = new PickerAndroid();
+#else
+        private IPicker picker = new PickerUnsupported();
+#endif
 
         public void Show(string title, string outputFileName, int maxSize)
         {
