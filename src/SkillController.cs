@@ -78,7 +78,7 @@ public class SkillController : MonoBehaviour
                         // The effect keeps flying 100 units along its own forward axis instead of
                         // stopping at the target.
                         Vector3 item = transform.rotation * new Vector3(0, 0, 100);
-                        target = item;
+                        target = transform.position + item;
                         iTween.MoveTo(gameObject, iTween.Hash(
                             "position", target,
                             "speed", speed, "easeType", iTween.EaseType.linear
@@ -169,7 +169,7 @@ public class SkillController : MonoBehaviour
     void OnMoveComplete()
     {
         // Detaches the effect so it outlives a parent that may be destroyed when the piece dies.
-        transform.SetParent(transform.root, true);
+        transform.SetParent(null, true);
         if (alowCallAttack && spAnimator)
         {
             spAnimator.AttackBySkill();

@@ -149,10 +149,15 @@ public class SupportAnimator : MonoBehaviour
                             }
                             params_.Move();
                         }
+                        else
+                        {
+                            // A skill model that cannot call the attack itself kills right away.
+                            piece.CallDie();
+                        }
                         myObject.SetActive(true);
                         // The skill's own audio wins; the generic attack sound plays only when it
                         // has none.
-                        if (params_.audioSkill == null)
+                        if (params_ == null || params_.audioSkill == null)
                             AAction(nameEffect);
 
                         if (it.Clip != null)

@@ -95,17 +95,44 @@ namespace Tests
             Assert.Equal(3, MenuController.Instance.coinCount);
         }
 
-        [Fact]
-        public void SkillInUseKillsTheVictim()
+        /// <summary>
+        /// The skill in use as the rook's: no model, a model with no SkillController, or an effect
+        /// that flies on along its own forward axis and calls the attack.
+        /// </summary>
+        [Theory]
+        [InlineData(0)]
+        [InlineData(1)]
+        [InlineData(2)]
+        public void SkillInUseKillsTheVictim(int model)
         {
             Play.ToLobby();
             MenuController.SaveString("SkillKnightsRook", "0");
             MenuController.SaveString("SkillDataKnightsRook", "1;");
             Resume("q3k3/8/8/8/8/8/8/R3K3 w - - 0 1");
+            var skill = Manager.PieceObj[0].GetComponent<SparepartController>().pieceSkill[0];
+            if (model > 0)
+            {
+                skill.Transform = new GameObject("Skill").transform;
+                skill.Transform.gameObject.SetActive(false);
+            }
+            if (model == 2)
+            {
+                var fly = skill.Transform.gameObject.AddComponent<SkillController>();
+                fly.typeMove = TypeAction.BySpeed;
+                fly.runInfinite = fly.alowCallAttack = true;
+                fly.speed = 5;
+                fly.timeLife = 60;
+                new GameObject("Trail").transform.SetParent(skill.Transform, false);
+                Manager.PieceObj[0].GetComponentsInChildren<SupportAnimator>()[0].targett = null;
+            }
             Moves(0, 56);
             Play.Run("wait 3");
             Assert.Contains("Rook", Manager.PieceObj[56].name);
             Assert.Equal(25, MenuController.Instance.coinCount);
+            if (model == 2)
+            {
+                Assert.Equal(Manager.CellsObj[0].position.x, GameObject.Find("Skill(Clone)").transform.position.x, 2);
+            }
         }
 
         [Theory]
