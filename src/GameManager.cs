@@ -206,28 +206,28 @@ public class GameManager : Engine
             int index = 0;
             switch (who)
             {
-                case (int)FEN.WHITE_PAWN:
-                case (int)FEN.BLACK_PAWN:
+                case FEN.WHITE_PAWN:
+                case FEN.BLACK_PAWN:
                     money = 3;
                     index = 0;
                     break;
-                case (int)FEN.BLACK_BISHOP:
-                case (int)FEN.WHITE_BISHOP:
+                case FEN.BLACK_BISHOP:
+                case FEN.WHITE_BISHOP:
                     money = 15;
                     index = 1;
                     break;
-                case (int)FEN.WHITE_KNIGHT:
-                case (int)FEN.BLACK_KNIGHT:
+                case FEN.WHITE_KNIGHT:
+                case FEN.BLACK_KNIGHT:
                     money = 15;
                     index = 1;
                     break;
-                case (int)FEN.WHITE_ROOK:
-                case (int)FEN.BLACK_ROOK:
+                case FEN.WHITE_ROOK:
+                case FEN.BLACK_ROOK:
                     money = 20;
                     index = 2;
                     break;
-                case (int)FEN.WHITE_QUEEN:
-                case (int)FEN.BLACK_QUEEN:
+                case FEN.WHITE_QUEEN:
+                case FEN.BLACK_QUEEN:
                     money = 25;
                     index = 3;
                     break;
@@ -476,7 +476,7 @@ public class GameManager : Engine
         if (MenuController.Instance.typeGame == TypePlay.Viewer)
         {
             allowControl = false;
-            mySide = (int)FEN.WHITE;
+            mySide = FEN.WHITE;
             Initialization();
             HideViewer();
             return;
@@ -534,28 +534,28 @@ public class GameManager : Engine
             case TypePlay.Two:
                 // The random value is overwritten at once: the opponent always gets the set not
                 // chosen. This assumes exactly two sets, indexes 0 and 1.
-                int rndside = UnityEngine.Random.Range(0, selectPlayerController.SidePiece.Count);
-                rndside = 1 - SelectPlayerController.Instance.sideSelected;
-                if (mySide == (int)FEN.WHITE)
+                int enemySide = UnityEngine.Random.Range(0, selectPlayerController.SidePiece.Count);
+                enemySide = 1 - SelectPlayerController.Instance.sideSelected;
+                if (mySide == FEN.WHITE)
                 {
 
                     WhitePieces = selectPlayerController.SidePiece[selectPlayerController.sideSelected].PieceSet;
-                    BlackPieces = selectPlayerController.SidePiece[rndside].PieceSet;
+                    BlackPieces = selectPlayerController.SidePiece[enemySide].PieceSet;
                 }
                 else
                 {
                     BlackPieces = selectPlayerController.SidePiece[selectPlayerController.sideSelected].PieceSet;
-                    WhitePieces = selectPlayerController.SidePiece[rndside].PieceSet;
+                    WhitePieces = selectPlayerController.SidePiece[enemySide].PieceSet;
                 }
-                enemySparepart = MenuController.Instance.CreateDataSparepart(true, rndside);
-                owedSparepart = MenuController.Instance.CreateDataSparepart(false, 1 - rndside, false);
+                enemySparepart = MenuController.Instance.CreateDataSparepart(true, enemySide);
+                owedSparepart = MenuController.Instance.CreateDataSparepart(false, 1 - enemySide, false);
 
                 break;
             case TypePlay.Online:
             case TypePlay.FakeOnline:
                 enemySparepart = MenuController.Instance.enemySparepart;
                 owedSparepart = MenuController.Instance.owedSparepart;
-                if (mySide == (int)FEN.BLACK)
+                if (mySide == FEN.BLACK)
                 {
                     BlackPieces = selectPlayerController.SidePiece[selectPlayerController.sideSelected].PieceSet;
                     // Field 0 of the opponent's sparepart data is the index of its piece set,
@@ -608,7 +608,7 @@ public class GameManager : Engine
         Camera.main.GetComponent<Skybox>().material = SelectPlayerController.Instance.playerMap[SelectPlayerController.Instance.mapSelected].skyBox;
         ChatController.Instance.AddForm(true);
         // Black waits for the computer to make the first move.
-        turnAI = mySide == (int)FEN.BLACK ? true : false;
+        turnAI = mySide == FEN.BLACK ? true : false;
         LoadInfo();
     }
 
@@ -669,10 +669,10 @@ public class GameManager : Engine
         }
         if (enemySparepart[(int)TypeSparepart.Flag] != string.Empty)
         {
-            var sparepart = RankingController.Instance.GetFlag(enemySparepart[(int)TypeSparepart.Flag]);
-            if (sparepart)
+            var flag = RankingController.Instance.GetFlag(enemySparepart[(int)TypeSparepart.Flag]);
+            if (flag)
             {
-                ChatController.Instance.flagClient.sprite = sparepart;
+                ChatController.Instance.flagClient.sprite = flag;
             }
             else
             {
@@ -737,8 +737,7 @@ public class GameManager : Engine
                 }
                 int minutes = Mathf.FloorToInt(MenuController.Instance.inTime / 60F);
                 int seconds = Mathf.FloorToInt(MenuController.Instance.inTime - minutes * 60);
-                string niceTime = string.Format("{0:0}:{1:00}", minutes, seconds);
-                timeCount.text = niceTime;
+                timeCount.text = string.Format("{0:0}:{1:00}", minutes, seconds);
             }
             else
             {
@@ -754,8 +753,7 @@ public class GameManager : Engine
             {
                 int minutes = Mathf.FloorToInt(timeCounter / 60F);
                 int seconds = Mathf.FloorToInt(timeCounter - minutes * 60);
-                string niceTime = string.Format("{0:0}:{1:00}", minutes, seconds);
-                timeCount.text = niceTime;
+                timeCount.text = string.Format("{0:0}:{1:00}", minutes, seconds);
                 if (timeCounter <= 10)
                 {
                     AudioController.Instance.StartTick();
@@ -793,8 +791,7 @@ public class GameManager : Engine
             {
                 int minutes = Mathf.FloorToInt(timeCounter / 60F);
                 int seconds = Mathf.FloorToInt(timeCounter - minutes * 60);
-                string niceTime = string.Format("{0:0}:{1:00}", minutes, seconds);
-                timeCount.text = niceTime;
+                timeCount.text = string.Format("{0:0}:{1:00}", minutes, seconds);
                 if (timeCounter <= 10)
                 {
                     AudioController.Instance.StartTick();
@@ -815,8 +812,7 @@ public class GameManager : Engine
             {
                 int minutes = Mathf.FloorToInt(timeBlitzCounter / 60F);
                 int seconds = Mathf.FloorToInt(timeBlitzCounter - minutes * 60);
-                string niceTime = string.Format("{0:0}:{1:00}", minutes, seconds);
-                timeCount.text = niceTime;
+                timeCount.text = string.Format("{0:0}:{1:00}", minutes, seconds);
                 if (timeBlitzCounter <= 10)
                 {
                     AudioController.Instance.StartTick();
@@ -1031,8 +1027,8 @@ public class GameManager : Engine
     public void ActionMove(int indexPiece, bool isLocal)
     {
         currentCellSelected = indexPiece;
-        var fromIndex = GetPieceAt(indexPiece);
-        if (fromIndex != (int)FEN.EMPTY)
+        var tappedPiece = GetPieceAt(indexPiece);
+        if (tappedPiece != FEN.EMPTY)
         {
             // Move(int) tests legality from DragingFrom. An occupied cell that is legal is a
             // capture.
@@ -1040,7 +1036,7 @@ public class GameManager : Engine
             {
                 if (indexPiece != DragingFrom)
                 {
-                    if (isLocal && CheckColor(fromIndex) == mySide)
+                    if (isLocal && CheckColor(tappedPiece) == mySide)
                     {
                         if (DragingFrom != -1 && PieceObj[DragingFrom])
                         {
@@ -1066,7 +1062,7 @@ public class GameManager : Engine
                     if (isLocal)
                     {
                         CellsObj[indexPiece].GetChild(1).gameObject.SetActive(true);
-                        if (currentCellPiece != -1 && CheckColor(fromIndex) == mySide)
+                        if (currentCellPiece != -1 && CheckColor(tappedPiece) == mySide)
                         {
                             PieceObj[currentCellPiece].GetComponent<Piece>().ReturnIdle();
                         }
@@ -1112,46 +1108,45 @@ public class GameManager : Engine
     {
         for (int i = 0; i < 64; i++)
         {
-            var piece = GetPieceAt(i);
-            switch (piece)
+            switch (GetPieceAt(i))
             {
-                case (int)FEN.WHITE_PAWN:
+                case FEN.WHITE_PAWN:
                     CreatePiece(WhitePieces.Pawn, i, (int)TypePiece.Pawn);
                     break;
-                case (int)FEN.WHITE_BISHOP:
+                case FEN.WHITE_BISHOP:
                     CreatePiece(WhitePieces.Bishop, i, (int)TypePiece.Bishop);
                     break;
-                case (int)FEN.WHITE_KNIGHT:
+                case FEN.WHITE_KNIGHT:
                     CreatePiece(WhitePieces.Knight, i, (int)TypePiece.Knight);
                     break;
-                case (int)FEN.WHITE_ROOK:
+                case FEN.WHITE_ROOK:
                     CreatePiece(WhitePieces.Rook, i, (int)TypePiece.Rook);
                     break;
-                case (int)FEN.WHITE_QUEEN:
+                case FEN.WHITE_QUEEN:
                     CreatePiece(WhitePieces.Queen, i, (int)TypePiece.Queen);
                     break;
-                case (int)FEN.WHITE_KING:
+                case FEN.WHITE_KING:
                     CreatePiece(WhitePieces.King, i, (int)TypePiece.King);
                     break;
-                case (int)FEN.BLACK_PAWN:
+                case FEN.BLACK_PAWN:
                     CreatePiece(BlackPieces.Pawn, i, (int)TypePiece.Pawn, false);
                     break;
-                case (int)FEN.BLACK_BISHOP:
+                case FEN.BLACK_BISHOP:
                     CreatePiece(BlackPieces.Bishop, i, (int)TypePiece.Bishop, false);
                     break;
-                case (int)FEN.BLACK_KNIGHT:
+                case FEN.BLACK_KNIGHT:
                     CreatePiece(BlackPieces.Knight, i, (int)TypePiece.Knight, false);
                     break;
-                case (int)FEN.BLACK_ROOK:
+                case FEN.BLACK_ROOK:
                     CreatePiece(BlackPieces.Rook, i, (int)TypePiece.Rook, false);
                     break;
-                case (int)FEN.BLACK_QUEEN:
+                case FEN.BLACK_QUEEN:
                     CreatePiece(BlackPieces.Queen, i, (int)TypePiece.Queen, false);
                     break;
-                case (int)FEN.BLACK_KING:
+                case FEN.BLACK_KING:
                     CreatePiece(BlackPieces.King, i, (int)TypePiece.King, false);
                     break;
-                case (int)FEN.EMPTY:
+                case FEN.EMPTY:
                     CreatePiece(null, i, -1);
                     break;
             }
@@ -1188,9 +1183,9 @@ public class GameManager : Engine
         return Hint();
     }
 
-    private void HintCompleted(object obj)
+    private void HintCompleted(object hint)
     {
-        var hintMove = (Int32)obj;
+        var hintMove = (Int32)hint;
         pointFrom.SetParent(CellsObj[global::Move.GetFrom(hintMove)], false);
         pointFrom.gameObject.SetActive(true);
         pointTo.SetParent(CellsObj[global::Move.GetTo(hintMove)], false);
@@ -1214,9 +1209,8 @@ public class GameManager : Engine
         isSaving = !isDelete;
         if (!isDelete)
         {
-            var str = GetFen();
             // An empty FEN is never written, which keeps the three-field layout intact.
-            if (str != string.Empty)
+            if (GetFen() != string.Empty)
             {
                 PlayerPrefs.SetString("DATA_GAME", GetFen() + ";" + MenuController.Instance.inTime + ";" + SelectPlayerController.Instance.sideSelected);
             }
@@ -1333,17 +1327,16 @@ public class GameManager : Engine
             SaveGame(true, true);
         }
 
-        Transform pointFrom = null;
-        Transform pointTo = null;
+        Transform fromKing = null;
+        Transform toKing = null;
         switch (state)
         {
             case BoardState.BlackMate:
                 for (int i = 0; i < 64; i++)
                 {
-                    var piece = GetPieceAt(i);
-                    if (piece == (int)FEN.BLACK_KING)
+                    if (GetPieceAt(i) == FEN.BLACK_KING)
                     {
-                        pointFrom = PieceObj[i];
+                        fromKing = PieceObj[i];
                         PieceObj[i].GetComponent<Piece>().Die();
                         break;
                     }
@@ -1352,10 +1345,9 @@ public class GameManager : Engine
             case BoardState.WhiteMate:
                 for (int i = 0; i < 64; i++)
                 {
-                    var piece = GetPieceAt(i);
-                    if (piece == (int)FEN.WHITE_KING)
+                    if (GetPieceAt(i) == FEN.WHITE_KING)
                     {
-                        pointFrom = PieceObj[i];
+                        fromKing = PieceObj[i];
                         PieceObj[i].GetComponent<Piece>().Die();
                         break;
                     }
@@ -1366,15 +1358,15 @@ public class GameManager : Engine
                 for (int i = 0; i < 64; i++)
                 {
                     var piece = GetPieceAt(i);
-                    if (piece == (int)FEN.BLACK_KING)
+                    if (piece == FEN.BLACK_KING)
                     {
-                        pointFrom = PieceObj[i];
+                        fromKing = PieceObj[i];
                     }
-                    if (piece == (int)FEN.WHITE_KING)
+                    if (piece == FEN.WHITE_KING)
                     {
-                        pointTo = PieceObj[i];
+                        toKing = PieceObj[i];
                     }
-                    if (pointFrom && pointTo)
+                    if (fromKing && toKing)
                     {
                         break;
                     }
@@ -1386,7 +1378,7 @@ public class GameManager : Engine
         }
         if (state == BoardState.BlackMate || state == BoardState.WhiteMate)
             StartCoroutine(WaitToOverGame(state));
-        CameraController.Instance.RotateToNew(pointFrom, pointTo);
+        CameraController.Instance.RotateToNew(fromKing, toKing);
 
         st = state;
     }
@@ -1478,30 +1470,26 @@ public class GameManager : Engine
                 pieceObj.GetComponent<Piece>().piece2D.transform.rotation = Quaternion.Euler(new Vector3(90, 0, (1 - mySide) * 180));
             }
 
-            if (mySide == (int)FEN.BLACK)
+            if (mySide == FEN.BLACK)
             {
                 if (isWhite)
                 {
-                    var sp = pieceObj.GetComponent<SparepartController>();
-                    sp.CreateSparepart(enemySparepart[numbered + 8]);
+                    pieceObj.GetComponent<SparepartController>().CreateSparepart(enemySparepart[numbered + 8]);
                 }
                 else
                 {
-                    var sp = pieceObj.GetComponent<SparepartController>();
-                    sp.CreateSparepart(owedSparepart[numbered + 8]);
+                    pieceObj.GetComponent<SparepartController>().CreateSparepart(owedSparepart[numbered + 8]);
                 }
             }
             else
             {
                 if (!isWhite)
                 {
-                    var sp = pieceObj.GetComponent<SparepartController>();
-                    sp.CreateSparepart(enemySparepart[numbered + 8]);
+                    pieceObj.GetComponent<SparepartController>().CreateSparepart(enemySparepart[numbered + 8]);
                 }
                 else
                 {
-                    var sp = pieceObj.GetComponent<SparepartController>();
-                    sp.CreateSparepart(owedSparepart[numbered + 8]);
+                    pieceObj.GetComponent<SparepartController>().CreateSparepart(owedSparepart[numbered + 8]);
 
                 }
             }
@@ -1606,8 +1594,7 @@ public class GameManager : Engine
         // The occupant of 'to' must be read before TryToMove changes the board, or the captured
         // piece is lost.
         pieceto = GetPieceAt(to);
-        var run = TryToMove(from, to);
-        if (run)
+        if (TryToMove(from, to))
         {
             if (PlayerChessController.Instance != null)
             {
@@ -1622,24 +1609,24 @@ public class GameManager : Engine
 
                 switch (pieceto)
                 {
-                    case (int)FEN.WHITE_PAWN:
-                    case (int)FEN.BLACK_PAWN:
+                    case FEN.WHITE_PAWN:
+                    case FEN.BLACK_PAWN:
                         MenuController.Instance.inPawn++;
                         break;
-                    case (int)FEN.WHITE_BISHOP:
-                    case (int)FEN.BLACK_BISHOP:
+                    case FEN.WHITE_BISHOP:
+                    case FEN.BLACK_BISHOP:
                         MenuController.Instance.inBishop++;
                         break;
-                    case (int)FEN.WHITE_KNIGHT:
-                    case (int)FEN.BLACK_KNIGHT:
+                    case FEN.WHITE_KNIGHT:
+                    case FEN.BLACK_KNIGHT:
                         MenuController.Instance.inKnight++;
                         break;
-                    case (int)FEN.WHITE_ROOK:
-                    case (int)FEN.BLACK_ROOK:
+                    case FEN.WHITE_ROOK:
+                    case FEN.BLACK_ROOK:
                         MenuController.Instance.inRock++;
                         break;
-                    case (int)FEN.WHITE_QUEEN:
-                    case (int)FEN.BLACK_QUEEN:
+                    case FEN.WHITE_QUEEN:
+                    case FEN.BLACK_QUEEN:
                         MenuController.Instance.inQueen++;
                         break;
                 }
@@ -1655,8 +1642,7 @@ public class GameManager : Engine
     {
         pieceto = GetPieceAt(to);
         int moved = GetPieceAt(from);
-        var run = TryToMove(from, to);
-        if (run)
+        if (TryToMove(from, to))
         {
             isPromotion = GetPieceAt(to) != moved;
             COTimer(false);
@@ -1671,7 +1657,7 @@ public class GameManager : Engine
     /// </summary>
     public void Move(int from, int to)
     {
-        if (SideToPlay() == (int)FEN.WHITE)
+        if (SideToPlay() == FEN.WHITE)
         {
             pointBlackMark.SetParent(CellsObj[from], false);
             pointBlackMark.gameObject.SetActive(true);
@@ -1685,11 +1671,9 @@ public class GameManager : Engine
         }
         PauseCount();
         currentCellPiece = -1;
-        var piece = PieceObj[from];
-        if (piece)
+        if (PieceObj[from])
         {
-            var pie = PieceObj[from].GetComponent<Piece>();
-            pie.LookAtTo(from, to);
+            PieceObj[from].GetComponent<Piece>().LookAtTo(from, to);
             Instance.allowControl = false;
             // Runs after the king's move is started, so GetPieceAt(to) already shows the king on
             // its new cell. This relies on TryToMove having updated the engine first.
@@ -1706,28 +1690,28 @@ public class GameManager : Engine
     void CheckRockRoundKing(int from, int to)
     {
         int piece = GetPieceAt(to);
-        if (piece == (int)FEN.BLACK_KING || piece == (int)FEN.WHITE_KING)
+        if (piece == FEN.BLACK_KING || piece == FEN.WHITE_KING)
         {
             if (Mathf.Abs(from - to) == 2)
             {
                 if (from > to)
                 {
-                    if (to - 1 == 0 || to - 1 == 7 || to - 1 == 56 || to - 1 == 63)
+                    if (to - 1 == (int)Squares.A1 || to - 1 == (int)Squares.H1 || to - 1 == (int)Squares.A8 || to - 1 == (int)Squares.H8)
                     {
                         RockRound(to - 1, from - 1);
                     }
-                    else if (to - 2 == 0 || to - 2 == 7 || to - 2 == 56 || to - 2 == 63)
+                    else if (to - 2 == (int)Squares.A1 || to - 2 == (int)Squares.H1 || to - 2 == (int)Squares.A8 || to - 2 == (int)Squares.H8)
                     {
                         RockRound(to - 2, from - 1);
                     }
                 }
                 else
                 {
-                    if (to + 2 == 7 || to + 2 == 56 || to + 2 == 63)
+                    if (to + 2 == (int)Squares.H1 || to + 2 == (int)Squares.A8 || to + 2 == (int)Squares.H8)
                     {
                         RockRound(to + 2, from + 1);
                     }
-                    else if (to + 1 == 7 || to + 1 == 56 || to + 1 == 63)
+                    else if (to + 1 == (int)Squares.H1 || to + 1 == (int)Squares.A8 || to + 1 == (int)Squares.H8)
                     {
                         RockRound(to + 1, from + 1);
                     }
@@ -1740,10 +1724,10 @@ public class GameManager : Engine
     /// Sets rockRoundKing before the rook's Move, so OnMoveComplete for the rook only clears the
     /// flag. Without it the rook's arrival would run the whole turn change a second time.
     /// </summary>
-    void RockRound(int f, int t)
+    void RockRound(int from, int to)
     {
         rockRoundKing = true;
-        Move(f, t);
+        Move(from, to);
     }
 
     /// <summary>
@@ -1756,8 +1740,7 @@ public class GameManager : Engine
     {
         for (int i = 24; i < 40; i++)
         {
-            var piece = GetPieceAt(i);
-            if (piece == 0)
+            if (GetPieceAt(i) == FEN.EMPTY)
             {
                 if (i == to - 8 || i == to + 8)
                 {
@@ -1780,7 +1763,7 @@ public class GameManager : Engine
         int count = 0;
         for (int i = 0; i < 64; i++)
         {
-            if (GetPieceAt(i) != (int)FEN.EMPTY)
+            if (GetPieceAt(i) != FEN.EMPTY)
             {
                 count++;
             }
@@ -1833,28 +1816,28 @@ public class GameManager : Engine
                 Destroy(PieceObj[to].gameObject);
                 switch (GetPieceAt(to))
                 {
-                    case (int)FEN.WHITE_BISHOP:
+                    case FEN.WHITE_BISHOP:
                         CreatePiece(WhitePieces.Bishop, to, 4);
                         break;
-                    case (int)FEN.WHITE_KNIGHT:
+                    case FEN.WHITE_KNIGHT:
                         CreatePiece(WhitePieces.Knight, to, 3);
                         break;
-                    case (int)FEN.WHITE_ROOK:
+                    case FEN.WHITE_ROOK:
                         CreatePiece(WhitePieces.Rook, to, 2);
                         break;
-                    case (int)FEN.WHITE_QUEEN:
+                    case FEN.WHITE_QUEEN:
                         CreatePiece(WhitePieces.Queen, to, 1);
                         break;
-                    case (int)FEN.BLACK_BISHOP:
+                    case FEN.BLACK_BISHOP:
                         CreatePiece(BlackPieces.Bishop, to, 4, false);
                         break;
-                    case (int)FEN.BLACK_KNIGHT:
+                    case FEN.BLACK_KNIGHT:
                         CreatePiece(BlackPieces.Knight, to, 3, false);
                         break;
-                    case (int)FEN.BLACK_ROOK:
+                    case FEN.BLACK_ROOK:
                         CreatePiece(BlackPieces.Rook, to, 2, false);
                         break;
-                    case (int)FEN.BLACK_QUEEN:
+                    case FEN.BLACK_QUEEN:
                         CreatePiece(BlackPieces.Queen, to, 1, false);
                         break;
                 }
@@ -1942,31 +1925,31 @@ public class GameManager : Engine
     {
         switch (pieceKill)
         {
-            case (int)FEN.WHITE_PAWN:
-            case (int)FEN.BLACK_PAWN:
+            case FEN.WHITE_PAWN:
+            case FEN.BLACK_PAWN:
                 break;
-            case (int)FEN.BLACK_BISHOP:
+            case FEN.BLACK_BISHOP:
                 AudioController.Instance.PlaySound(killingBBishop);
                 break;
-            case (int)FEN.WHITE_BISHOP:
+            case FEN.WHITE_BISHOP:
                 AudioController.Instance.PlaySound(killingWBishop);
                 break;
-            case (int)FEN.BLACK_KNIGHT:
+            case FEN.BLACK_KNIGHT:
                 AudioController.Instance.PlaySound(killingBKnight);
                 break;
-            case (int)FEN.WHITE_KNIGHT:
+            case FEN.WHITE_KNIGHT:
                 AudioController.Instance.PlaySound(killingWKnight);
                 break;
-            case (int)FEN.BLACK_ROOK:
+            case FEN.BLACK_ROOK:
                 AudioController.Instance.PlaySound(killingBRock);
                 break;
-            case (int)FEN.WHITE_ROOK:
+            case FEN.WHITE_ROOK:
                 AudioController.Instance.PlaySound(killingWRock);
                 break;
-            case (int)FEN.BLACK_QUEEN:
+            case FEN.BLACK_QUEEN:
                 AudioController.Instance.PlaySound(killingBQueen);
                 break;
-            case (int)FEN.WHITE_QUEEN:
+            case FEN.WHITE_QUEEN:
                 AudioController.Instance.PlaySound(killingWQueen);
                 break;
 
@@ -2174,9 +2157,9 @@ public class GameManager : Engine
     private IEnumerator FakeDelayRequire()
     {
         yield return new WaitForSeconds(UnityEngine.Random.RandomRange(1f, 5f));
-        var v = UnityEngine.Random.value;
-        CallRequireOfferDraw(v <= 0.25f);
-        if (v <= 0.25f)
+        var roll = UnityEngine.Random.value;
+        CallRequireOfferDraw(roll <= 0.25f);
+        if (roll <= 0.25f)
         {
             PhotonManager.Instance.RequireOfferDraw(true);
         }
