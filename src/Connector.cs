@@ -8,7 +8,7 @@ public class Connector : MonoBehaviour
 {
     public static Connector Instance;
 
-    int s = 0;
+    int lastState = 0;
 
     void Awake()
     {
@@ -54,13 +54,13 @@ public class Connector : MonoBehaviour
                 }
                 NotificationInGame.Instance.UpdateData();
 
-                int k;
-                if(int.TryParse(rText[rText.Length - 1],out k))
+                int reward;
+                if(int.TryParse(rText[rText.Length - 1],out reward))
                 {
-                    if(k>0)
+                    if(reward>0)
                     {
-                        MenuController.Instance.rewardTop.text = "+" + k;
-                        MenuController.Instance.GetCoins(k);
+                        MenuController.Instance.rewardTop.text = "+" + reward;
+                        MenuController.Instance.GetCoins(reward);
                         MenuController.Instance.rewardMonthObj.SetActive(true);
                         MenuController.Instance.rewardMonthObj.GetComponent<Animator>().SetTrigger("Open");
                     }
@@ -94,14 +94,14 @@ public class Connector : MonoBehaviour
             StartCoroutine(UploadData(values));
         }
 
-        s = state;
+        lastState = state;
     }
 
-    void AfterUpload(bool obj)
+    void AfterUpload(bool success)
     {
-        if (obj == true && s != -1)
+        if (success == true && lastState != -1)
         {
-            MenuController.SaveString(s.ToString(), "0");
+            MenuController.SaveString(lastState.ToString(), "0");
             MenuController.SaveString("EXP", "0");
         }
     }
@@ -280,47 +280,47 @@ public class Connector : MonoBehaviour
 
         if (www.text != string.Empty)
         {
-            var a = www.text.Split('\n');
+            var lines = www.text.Split('\n');
 
-            foreach (var item in a)
+            foreach (var item in lines)
             {
-                var c = item.Split('=');
+                var fields = item.Split('=');
 
-                if(c.Length > 7)
+                if(fields.Length > 7)
                 {
                     Ranking tempR = new Ranking();
 
-                    tempR.Name = c[0].ToString();
-                    int.TryParse(c[1].ToString(), out tempR.Win);
-                    int.TryParse(c[2].ToString(), out tempR.Lose);
-                    int.TryParse(c[3].ToString(), out tempR.Draw);
-                    int.TryParse(c[4].ToString(), out tempR.Surrender);
-                    int.TryParse(c[5].ToString(), out tempR.Exp);
-                    tempR.ID = c[6].ToString();
-                    if(c[7].ToString() != string.Empty)
+                    tempR.Name = fields[0].ToString();
+                    int.TryParse(fields[1].ToString(), out tempR.Win);
+                    int.TryParse(fields[2].ToString(), out tempR.Lose);
+                    int.TryParse(fields[3].ToString(), out tempR.Draw);
+                    int.TryParse(fields[4].ToString(), out tempR.Surrender);
+                    int.TryParse(fields[5].ToString(), out tempR.Exp);
+                    tempR.ID = fields[6].ToString();
+                    if(fields[7].ToString() != string.Empty)
                     {
-                        int.TryParse(c[7].ToString(), out tempR.IndexAvatar);
+                        int.TryParse(fields[7].ToString(), out tempR.IndexAvatar);
                     }
                     else
                     {
                         tempR.IndexAvatar = -2;
                     }
-                    tempR.Code = c.Length > 8 ? c[8] : string.Empty;
+                    tempR.Code = fields.Length > 8 ? fields[8] : string.Empty;
                     rank.Add(tempR);
-                }else if(c.Length >= 7)
+                }else if(fields.Length >= 7)
                 {
                     Ranking tempR = new Ranking();
 
-                    tempR.Name = c[0].ToString();
-                    int.TryParse(c[1].ToString(), out tempR.Win);
-                    int.TryParse(c[2].ToString(), out tempR.Lose);
-                    int.TryParse(c[3].ToString(), out tempR.Draw);
+                    tempR.Name = fields[0].ToString();
+                    int.TryParse(fields[1].ToString(), out tempR.Win);
+                    int.TryParse(fields[2].ToString(), out tempR.Lose);
+                    int.TryParse(fields[3].ToString(), out tempR.Draw);
                     tempR.Surrender = 0;
-                    int.TryParse(c[4].ToString(), out tempR.Exp);
-                    tempR.ID = c[5].ToString();
-                    if (c[6].ToString() != string.Empty)
+                    int.TryParse(fields[4].ToString(), out tempR.Exp);
+                    tempR.ID = fields[5].ToString();
+                    if (fields[6].ToString() != string.Empty)
                     {
-                        int.TryParse(c[6].ToString(), out tempR.IndexAvatar);
+                        int.TryParse(fields[6].ToString(), out tempR.IndexAvatar);
                     }
                     else
                     {
