@@ -191,7 +191,7 @@ public class LoginController : MonoBehaviour
             }
         }
 
-        bool allowAdd = false;
+        bool found = false;
         foreach (UserAcc tUserAcc in userAcc)
         {
             if (tUserAcc.User == user)
@@ -200,13 +200,13 @@ public class LoginController : MonoBehaviour
                 tUserAcc.Name = name;
                 tUserAcc.Avatar = avatar;
 
-                allowAdd = true;
+                found = true;
 
                 break;
             }
         }
 
-        if (!allowAdd && allowRemember)
+        if (!found && allowRemember)
         {
             UserAcc data = new UserAcc();
             data.User = user;
@@ -590,9 +590,9 @@ public class LoginController : MonoBehaviour
         }
     }
 
-    void OnLoadAvatarCompleted(string obj)
+    void OnLoadAvatarCompleted(string avatar)
     {
-        PlayerPrefs.SetString("AVATAR", obj);
+        PlayerPrefs.SetString("AVATAR", avatar);
         PlayerPrefs.Save();
 
         waitLoadImage = false;
@@ -605,9 +605,7 @@ public class LoginController : MonoBehaviour
 
         WWWForm form = new WWWForm();
 
-        string da = CreateDataSync();
-
-        byte[] bytes = Encoding.UTF8.GetBytes(da);
+        byte[] bytes = Encoding.UTF8.GetBytes(CreateDataSync());
 
         form.AddBinaryData("DataSync", bytes, user, "text/xml");
 
@@ -845,10 +843,7 @@ public class LoginController : MonoBehaviour
 
     public static string ReadString(string key)
     {
-        string str = string.Empty;
-        str = Base64ToString(PlayerPrefs.GetString(StringToBase64(key)));
-
-        return str;
+        return Base64ToString(PlayerPrefs.GetString(StringToBase64(key)));
     }
 
     public static string EncodingTexture(Texture inputText)
@@ -928,8 +923,7 @@ public class LoginController : MonoBehaviour
     {
         FB.API("https://graph.facebook.com/" + path + "/picture?type=square", HttpMethod.GET, delegate (IGraphResult result)
         {
-            Texture2D text2d = result.Texture;
-            if (text2d == null)
+            if (result.Texture == null)
             {
                 DebugController.Instance.Print("Failed to load texture url:" + path);
                 waitLoadImage = false;
@@ -949,10 +943,10 @@ public class LoginController : MonoBehaviour
         yield break;
     }
 
-    void OnUploadComplete(bool obj)
+    void OnUploadComplete(bool uploaded)
     {
         PlayerPrefs.SetInt("AVATAR_INDEX", -1);
-        PlayerPrefs.SetString("LOADED_AVATAR", obj.ToString());
+        PlayerPrefs.SetString("LOADED_AVATAR", uploaded.ToString());
         PlayerPrefs.Save();
 
         waitLoadImage = false;
