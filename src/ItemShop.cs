@@ -53,7 +53,7 @@ public class ItemShop : MonoBehaviour
 			if (sparepartItem != null)
 			{
 				name.text = sparepartItem.Name;
-				if ((bool)sparepartItem.Sale)
+				if (sparepartItem.Sale)
 				{
 					Sale.sprite = sparepartItem.Sale;
 				}
@@ -82,12 +82,12 @@ public class ItemShop : MonoBehaviour
 				// don't pile up under parent.
 				if (!isReupdate)
 				{
-					GameObject gameObject = Object.Instantiate(sparepartItem.Transform.gameObject);
-					gameObject.transform.SetParent(parent, false);
-					ItemSparepart component = gameObject.GetComponent<ItemSparepart>();
-					if ((bool)component)
+					GameObject preview = Object.Instantiate(sparepartItem.Transform.gameObject);
+					preview.transform.SetParent(parent, false);
+					ItemSparepart itemSparepart = preview.GetComponent<ItemSparepart>();
+					if (itemSparepart)
 					{
-						component.UpdateConfig(false, null);
+						itemSparepart.UpdateConfig(false, null);
 					}
 				}
 				CheckButton();
@@ -99,7 +99,7 @@ public class ItemShop : MonoBehaviour
 			if (sparepartSkill != null)
 			{
 				name.text = sparepartSkill.Name;
-				if ((bool)sparepartSkill.Sale)
+				if (sparepartSkill.Sale)
 				{
 					Sale.sprite = sparepartSkill.Sale;
 				}
@@ -121,16 +121,16 @@ public class ItemShop : MonoBehaviour
 					price.text = Translator.Text("STORE_USING");
 					price.color = Color.green;
 				}
-				if ((bool)sparepartSkill.Sprite)
+				if (sparepartSkill.Sprite)
 				{
 					Skill.sprite = sparepartSkill.Sprite;
 				}
 				else if (sparepartSkill.pathGif != string.Empty && Skill.transform.GetComponent<GifImage>() == null)
 				{
 					Skill.gameObject.AddComponent<GifImage>();
-					GifImage component2 = Skill.GetComponent<GifImage>();
-					component2.gifPath = sparepartSkill.pathGif;
-					component2.Gif();
+					GifImage gif = Skill.GetComponent<GifImage>();
+					gif.gifPath = sparepartSkill.pathGif;
+					gif.Gif();
 				}
 				o = sparepartSkill.Owned;
 				u = sparepartSkill.Using;
@@ -168,7 +168,7 @@ public class ItemShop : MonoBehaviour
 
 	public void Try()
 	{
-		if ((bool)spc)
+		if (spc)
 		{
 			if (!isSkill)
 			{
@@ -213,7 +213,7 @@ public class ItemShop : MonoBehaviour
 
 	public void Use()
 	{
-		if ((bool)spc)
+		if (spc)
 		{
 			if (!isSkill)
 			{
