@@ -27,11 +27,11 @@ public class ItemSide : MonoBehaviour
 	/// </summary>
 	public void ResetPoint()
 	{
-		LayoutElement component = GetComponent<LayoutElement>();
-		RectTransform component2 = base.transform.parent.parent.GetComponent<RectTransform>();
-		base.transform.parent.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, base.transform.parent.GetComponent<RectTransform>().anchoredPosition.y);
-		component.preferredHeight = component2.rect.height;
-		component.preferredWidth = component2.rect.width;
+		LayoutElement layout = GetComponent<LayoutElement>();
+		RectTransform area = transform.parent.parent.GetComponent<RectTransform>();
+		transform.parent.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, transform.parent.GetComponent<RectTransform>().anchoredPosition.y);
+		layout.preferredHeight = area.rect.height;
+		layout.preferredWidth = area.rect.width;
 	}
 
 	public void UpdateData(int index)
@@ -78,17 +78,17 @@ public class ItemSide : MonoBehaviour
 
 	private void CreatePiece(Transform tran, int x, int y)
 	{
-		GameObject obj = Object.Instantiate(tran.gameObject);
+		GameObject piece = Object.Instantiate(tran.gameObject);
 		// Position is startPos plus x times offsetPos.x and y times offsetPos.z; for example x=3,
 		// y=1 with offset (2,0,3) gives start + (6, 0, 3).
-		obj.transform.position = new Vector3(startPos.x + offsetPos.x * (float)x, startPos.y, startPos.z + offsetPos.z * (float)y);
-		obj.transform.localScale = localScl;
-		obj.transform.localRotation = Quaternion.Euler(localRot);
+		piece.transform.position = new Vector3(startPos.x + offsetPos.x * x, startPos.y, startPos.z + offsetPos.z * y);
+		piece.transform.localScale = localScl;
+		piece.transform.localRotation = Quaternion.Euler(localRot);
 		// The prefab must carry a SparepartController, otherwise this call throws.
-		obj.GetComponent<SparepartController>().ReadSparepart();
+		piece.GetComponent<SparepartController>().ReadSparepart();
 		// SetParent with false keeps local values, so the position above is read as local to
 		// parent3D.
-		obj.transform.SetParent(parent3D, false);
+		piece.transform.SetParent(parent3D, false);
 	}
 
 	public void OnClick()
