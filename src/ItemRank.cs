@@ -56,15 +56,15 @@ public class ItemRank : MonoBehaviour
 		}
 		else
 		{
-			this.flag.gameObject.SetActive(true);
-			Sprite flag = RankingController.Instance.GetFlag(ranking.Code);
-			if ((bool)flag)
+			flag.gameObject.SetActive(true);
+			Sprite flagSprite = RankingController.Instance.GetFlag(ranking.Code);
+			if (flagSprite)
 			{
-				this.flag.sprite = flag;
+				flag.sprite = flagSprite;
 			}
 			else
 			{
-				this.flag.gameObject.SetActive(false);
+				flag.gameObject.SetActive(false);
 			}
 		}
 		LoadImage(ranking.ID, ranking.IndexAvatar);
@@ -86,14 +86,14 @@ public class ItemRank : MonoBehaviour
 		}
 	}
 
-	private void OnDownloadComplete(string obj)
+	private void OnDownloadComplete(string base64)
 	{
 		// The download finishes later, so the row may already be destroyed; the Unity null check
 		// skips it then.
-		if ((bool)avatar)
+		if (avatar)
 		{
-			Sprite sprite = MenuController.SpriteFromString(obj, 0.25f);
-			if ((bool)sprite)
+			Sprite sprite = MenuController.SpriteFromString(base64, 0.25f);
+			if (sprite)
 			{
 				avatar.sprite = sprite;
 			}
