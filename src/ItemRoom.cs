@@ -16,7 +16,7 @@ public class ItemRoom : MonoBehaviour
 		// shorter list.
 		if (index >= PhotonManager.Instance.roomInfo.Length)
 		{
-			base.gameObject.SetActive(false);
+			gameObject.SetActive(false);
 			return;
 		}
 		// The "e" room property chooses the mode label, and any unknown value shows as "Beginner".
@@ -46,7 +46,7 @@ public class ItemRoom : MonoBehaviour
 		{
 			roomName = PhotonManager.Instance.roomInfo[index].Name;
 			Name.text = RoomViewerController.Instance.RandomName(index);
-			base.transform.GetComponent<Button>().interactable = true;
+			transform.GetComponent<Button>().interactable = true;
 			// The count is clamped to 2..5 for display only, so a room with 1 player shows
 			// "2/MaxPlayers".
 			State.text = label + " " + Mathf.Clamp(PhotonManager.Instance.roomInfo[index].PlayerCount, 2, 5) + "/" + PhotonManager.Instance.roomInfo[index].MaxPlayers;
@@ -55,7 +55,7 @@ public class ItemRoom : MonoBehaviour
 		{
 			roomName = "<color=red>" + PhotonManager.Instance.roomInfo[index].Name + "</color>";
 			Name.text = "<color=red>" + RoomViewerController.Instance.RandomName(index) + "</color>";
-			base.transform.GetComponent<Button>().interactable = false;
+			transform.GetComponent<Button>().interactable = false;
 			State.text = label + " <color=red>FULL</color>";
 		}
 	}
