@@ -77,10 +77,10 @@ public class RoomViewerController : MonoBehaviour
             {
                 // Only rooms whose "s" property equals "s" are listed; rooms without it are
                 // skipped.
-                if ((object)room.CustomProperties["s"] != null)
+                if (room.CustomProperties["s"] != null)
                 {
-                    print(((object)room.CustomProperties["s"]).ToString());
-                    if (((object)room.CustomProperties["s"]).ToString() == "s")
+                    print(room.CustomProperties["s"].ToString());
+                    if (room.CustomProperties["s"].ToString() == "s")
                     {
                         // Buttons are reused by position and new ones cloned only when more rooms
                         // are listed than buttons exist.
@@ -95,7 +95,7 @@ public class RoomViewerController : MonoBehaviour
                         string level = string.Empty;
 
                         // The "e" property holds the room level, shown in white, yellow or red.
-                        switch (((object)room.CustomProperties["e"]).ToString())
+                        switch (room.CustomProperties["e"].ToString())
                         {
                             case Constant.Beginner:
                                 level = "<color=white>" + Translator.Text("SETT_LR_L_BEGINNER") + "</color>";
