@@ -64,11 +64,11 @@ public class RankingController : MonoBehaviour
     /// <summary>
     /// On failure the stored rank and badge stay as they were.
     /// </summary>
-    void OnGetRankComplete(bool arg1, int arg2)
+    void OnGetRankComplete(bool success, int rank)
     {
-        if (arg1)
+        if (success)
         {
-            PlayerPrefs.SetInt("UserRank", arg2);
+            PlayerPrefs.SetInt("UserRank", rank);
             CheckRank();
         }
     }
@@ -81,7 +81,7 @@ public class RankingController : MonoBehaviour
         StartCoroutine(Connector.Instance.GetTop(25, type, OnGetTopComplete));
     }
 
-    void OnGetTopComplete(bool arg1, List<Ranking> arg2)
+    void OnGetTopComplete(bool success, List<Ranking> rankings)
     {
         loadingRank.SetActive(false);
 
@@ -97,11 +97,11 @@ public class RankingController : MonoBehaviour
 
         lstRank = new List<GameObject>();
 
-        listRanking = arg2;
+        listRanking = rankings;
 
         // The stored rank is reset on every top-list load and is set again only by GetRank.
         PlayerPrefs.SetInt("UserRank", -1);
-        for (int i = 0; i < arg2.Count; i++)
+        for (int i = 0; i < rankings.Count; i++)
         {
 
             // Each row is a copy of the hidden template row; the template itself is kept and
