@@ -125,10 +125,10 @@ public class SelectPlayerController : MonoBehaviour
         Camera.main.GetComponent<Animator>().SetTrigger(playerMap[indexMap].trigerName);
     }
 
-	void OnUploadComplete(bool obj)
+	void OnUploadComplete(bool success)
 	{
 		// A failed upload stores "False", so the upload is tried again on the next launch.
-		PlayerPrefs.SetString ("LOADED_AVATAR", obj.ToString ());
+		PlayerPrefs.SetString ("LOADED_AVATAR", success.ToString ());
 		PlayerPrefs.Save ();
 	}
 
