@@ -62,11 +62,11 @@ public class SparepartController : MonoBehaviour
                     // in use.
                     pieceSparepart[i].SparepartItem[j].Using = false;
                 }
-                int a = 0;
+                int usingIndex = 0;
                 // "x" fails to parse, so an empty slot leaves every item unused.
-                if (int.TryParse(ID[i].ToString(), out a))
+                if (int.TryParse(ID[i].ToString(), out usingIndex))
                 {
-                    pieceSparepart[i].SparepartItem[a].Using = true;
+                    pieceSparepart[i].SparepartItem[usingIndex].Using = true;
                 }
             }
         }
@@ -76,19 +76,19 @@ public class SparepartController : MonoBehaviour
     public void SaveSparepart()
     {
         string id = string.Empty, data = string.Empty;
-        foreach (SparepartPiece o in pieceSparepart)
+        foreach (SparepartPiece slot in pieceSparepart)
         {
             bool used = false;
-            for (int b = 0; b < o.SparepartItem.Count; b++)
+            for (int b = 0; b < slot.SparepartItem.Count; b++)
             {
-                if (o.SparepartItem[b].Using)
+                if (slot.SparepartItem[b].Using)
                 {
                     // If several items in a slot were marked Using, each index is appended and the
                     // slot positions shift.
                     id += b + ";";
                     used = true;
                 }
-                data += MenuController.BoolConvert(o.SparepartItem[b].Owned);
+                data += MenuController.BoolConvert(slot.SparepartItem[b].Owned);
             }
             if (!used)
             {
@@ -195,9 +195,9 @@ public class SparepartController : MonoBehaviour
     {
         if (!CheckSperapart(i, j))
         {
-            Transform me = pieceSparepart[i].SparepartItem[j].Transform;
+            Transform model = pieceSparepart[i].SparepartItem[j].Transform;
             Transform parent = pieceSparepart[i].Parent;
-            if (me)
+            if (model)
             {
                 if (parent.childCount > 0)
                 {
@@ -205,7 +205,7 @@ public class SparepartController : MonoBehaviour
                     // present while the new one is added.
                     Destroy(parent.GetChild(0).gameObject);
                 }
-                GameObject myObject = Instantiate(me.gameObject, parent, false) as GameObject;
+                GameObject myObject = Instantiate(model.gameObject, parent, false) as GameObject;
                 if (myObject.GetComponent<ItemSparepart>())
                 {
                     myObject.GetComponent<ItemSparepart>().UpdateConfig(true, this);
@@ -216,7 +216,7 @@ public class SparepartController : MonoBehaviour
                     {
                         Destroy(pieceSparepart[i].OtherParent.GetChild(0).gameObject);
                     }
-                    GameObject myObject2 = Instantiate(me.gameObject, pieceSparepart[i].OtherParent, false) as GameObject;
+                    GameObject myObject2 = Instantiate(model.gameObject, pieceSparepart[i].OtherParent, false) as GameObject;
                     if (myObject2.GetComponent<ItemSparepart>())
                     {
                         myObject2.GetComponent<ItemSparepart>().UpdateConfig(true, this);
@@ -299,17 +299,17 @@ public class SparepartController : MonoBehaviour
         }
         else
         {
-            var id = data.Split('=');
-            data = id[0];
+            var sections = data.Split('=');
+            data = sections[0];
 
-            if (id.Length == 2 && id[1]!=string.Empty && id[1] != "-1")
+            if (sections.Length == 2 && sections[1]!=string.Empty && sections[1] != "-1")
             {
-                skillSparepart = id[1];
+                skillSparepart = sections[1];
                 foreach (SparepartSkill it in pieceSkill)
                 {
                     it.Using = false;
                 }
-                pieceSkill[int.Parse(id[1])].Using = true;
+                pieceSkill[int.Parse(sections[1])].Using = true;
             }
             else
             {
@@ -320,57 +320,57 @@ public class SparepartController : MonoBehaviour
 
 
         int i = 0;
-        string[] me = data.Split(';');
+        string[] ids = data.Split(';');
 
-        foreach (SparepartPiece o in pieceSparepart)
+        foreach (SparepartPiece slot in pieceSparepart)
         {
             GameObject myObject = null;
             GameObject myObject2 = null;
-            int a = 0;
+            int itemIndex = 0;
             // The string may hold fewer slots than pieceSparepart; a slot it lacks holds no item.
-            if (i == me.Length)
+            if (i == ids.Length)
             {
-                Array.Resize(ref me, i + 1);
-                me[i] = "x";
+                Array.Resize(ref ids, i + 1);
+                ids[i] = "x";
             }
-            if (int.TryParse(me[i].ToString(), out a))
+            if (int.TryParse(ids[i].ToString(), out itemIndex))
             {
-                if (o.Parent != null)
+                if (slot.Parent != null)
                 {
 
-                    if (o.Parent.childCount > 0)
+                    if (slot.Parent.childCount > 0)
                     {
-                        Destroy(o.Parent.GetChild(0).gameObject);
+                        Destroy(slot.Parent.GetChild(0).gameObject);
                     }
 
-                    myObject = Instantiate(o.SparepartItem[int.Parse(me[i].ToString())].Transform.gameObject, o.Parent, false) as GameObject;
+                    myObject = Instantiate(slot.SparepartItem[int.Parse(ids[i].ToString())].Transform.gameObject, slot.Parent, false) as GameObject;
 
-                    if (o.OtherParent != null)
+                    if (slot.OtherParent != null)
                     {
-                        if (o.OtherParent.childCount > 0)
+                        if (slot.OtherParent.childCount > 0)
                         {
-                            Destroy(o.OtherParent.GetChild(0).gameObject);
+                            Destroy(slot.OtherParent.GetChild(0).gameObject);
                         }
-                        myObject2 = Instantiate(o.SparepartItem[int.Parse(me[i].ToString())].Transform.gameObject, o.OtherParent, false) as GameObject;
+                        myObject2 = Instantiate(slot.SparepartItem[int.Parse(ids[i].ToString())].Transform.gameObject, slot.OtherParent, false) as GameObject;
                     }
 
                     // The weapon's children become the piece's weapon effects, taken from both
                     // copies when there is a second mount.
-                    if (o.Sparepart == Sparepart.Weapon && myObject.transform.childCount > 0)
+                    if (slot.Sparepart == Sparepart.Weapon && myObject.transform.childCount > 0)
                     {
 
                         Piece piece = GetComponent<Piece>();
                         piece.effectWeapon = new List<GameObject>();
-                        foreach (Transform obj in myObject.transform)
+                        foreach (Transform effect in myObject.transform)
                         {
-                            piece.effectWeapon.Add(obj.gameObject);
+                            piece.effectWeapon.Add(effect.gameObject);
 
                         }
                         if (myObject2 != null && myObject2.transform.childCount > 0)
                         {
-                            foreach (Transform obj in myObject2.transform)
+                            foreach (Transform effect in myObject2.transform)
                             {
-                                piece.effectWeapon.Add(obj.gameObject);
+                                piece.effectWeapon.Add(effect.gameObject);
                             }
                         }
                     }
@@ -379,7 +379,7 @@ public class SparepartController : MonoBehaviour
                 {
                     // A slot without a parent uses the asset itself, so material changes on it
                     // reach the shared object.
-                    myObject = o.SparepartItem[int.Parse(me[i].ToString())].Transform.gameObject;
+                    myObject = slot.SparepartItem[int.Parse(ids[i].ToString())].Transform.gameObject;
                 }
 
                 if (myObject.GetComponent<ItemSparepart>())
@@ -394,18 +394,18 @@ public class SparepartController : MonoBehaviour
 
                 // Renderer.material hands out a per-object copy, and these copies are what the
                 // fade changes later.
-                Material m = myObject.GetComponent<Renderer>().material;
-                pieceMaterial.Add(m);
+                Material material = myObject.GetComponent<Renderer>().material;
+                pieceMaterial.Add(material);
                 if (myObject2 != null)
                 {
-                    m = myObject2.GetComponent<Renderer>().material;
-                    pieceMaterial.Add(m);
+                    material = myObject2.GetComponent<Renderer>().material;
+                    pieceMaterial.Add(material);
                 }
             }
             i++;
         }
 
-        currentSperapart = me;
+        currentSperapart = ids;
         if (turnOffEffect)
         {
             GetComponent<Piece>().EffectWeapon(false);
@@ -419,9 +419,9 @@ public class SparepartController : MonoBehaviour
     public void DestroySparepart(Action callBack = null)
     {
         if (destroyShader != null)
-            foreach (Material t in pieceMaterial)
+            foreach (Material material in pieceMaterial)
             {
-                t.shader = destroyShader;
+                material.shader = destroyShader;
             }
 
         StartCoroutine(BlurSpearepart(0.1f));
@@ -435,11 +435,11 @@ public class SparepartController : MonoBehaviour
     {
         // Ten steps of 0.1, one every 0.1 s, take about a second. The alpha ends just below zero
         // before the loop exits.
-        float i = 1;
-        while (i >= 0)
+        float alpha = 1;
+        while (alpha >= 0)
         {
-            i -= speed;
-            ChangeAlpha(i);
+            alpha -= speed;
+            ChangeAlpha(alpha);
             yield return new WaitForSeconds(speed);
         }
         if (CallBack != null)
