@@ -126,7 +126,7 @@ public class SupportAnimator : MonoBehaviour
                 {
                     if (it.Transform && it.Transform.gameObject!=null)
                     {
-                        var myObject = Instantiate(it.Transform.gameObject, transform.position, transform.rotation) as GameObject;
+                        var myObject = Instantiate(it.Transform.gameObject, transform.position, transform.rotation);
                         var params_ = myObject.GetComponent<SkillController>();
                         if (params_!=null)
                         {
@@ -179,7 +179,7 @@ public class SupportAnimator : MonoBehaviour
             }
             return true;
         }
-        bool sAudio = false;
+        bool handled = false;
         foreach (EffectElement it in effectElement)
         {
             if (it.name == nameEffect)
@@ -208,25 +208,25 @@ public class SupportAnimator : MonoBehaviour
                 }
                 else
                 {
-                    GameObject obj;
+                    GameObject effectObj;
                     if (!it.setParent)
                     {
                         // An effect already active in the scene is cloned at this position. An
                         // inactive template is cloned beside itself, keeping its local layout.
                         if (it.effect.activeSelf)
                         {
-                            obj = Instantiate(it.effect, transform.position, transform.rotation) as GameObject;
+                            effectObj = Instantiate(it.effect, transform.position, transform.rotation);
                         }
                         else
                         {
-                            obj = Instantiate(it.effect, it.effect.transform.parent, false) as GameObject;
+                            effectObj = Instantiate(it.effect, it.effect.transform.parent, false);
                         }
                     }
                     else
                     {
-                        obj = Instantiate(it.effect, transform, false) as GameObject;
+                        effectObj = Instantiate(it.effect, transform, false);
                     }
-                    var params_ = obj.GetComponent<SkillController>();
+                    var params_ = effectObj.GetComponent<SkillController>();
                     if (params_ != null)
                     {
                         if (!targett)
@@ -243,25 +243,25 @@ public class SupportAnimator : MonoBehaviour
                         }
                         params_.Move();
                     }
-                    obj.SetActive(true);
+                    effectObj.SetActive(true);
                     if (it.timeDestroy > 0)
-                        Destroy(obj, it.timeDestroy);
+                        Destroy(effectObj, it.timeDestroy);
                 }
                 if (it.alowAudio)
                 {
                     AAction(nameEffect);
                 }
-                sAudio = true;
+                handled = true;
                 break;
             }
         }
-        if (!sAudio)
+        if (!handled)
         {
             AAction(nameEffect);
         }
         // True means a named effect handled the event. The caller treats false as the cue to apply
         // the attack directly.
-        return sAudio;
+        return handled;
     }
 
     public void RandomAnimation(string nameState)
@@ -269,12 +269,12 @@ public class SupportAnimator : MonoBehaviour
         piece.RandomState(nameState);
     }
 
-    IEnumerator WaitEndEffect(GameObject obj, float time)
+    IEnumerator WaitEndEffect(GameObject effect, float time)
     {
         yield return new WaitForSeconds(time);
-        if (obj)
+        if (effect)
         {
-            obj.SetActive(false);
+            effect.SetActive(false);
         }
     }
 
