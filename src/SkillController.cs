@@ -77,8 +77,7 @@ public class SkillController : MonoBehaviour
                         float time = Vector3.Distance(target, transform.GetChild(0).position) / speed;
                         // The effect keeps flying 100 units along its own forward axis instead of
                         // stopping at the target.
-                        Vector3 item = transform.rotation * new Vector3(0, 0, 100);
-                        target = transform.position + item;
+                        target = transform.position + transform.rotation * new Vector3(0, 0, 100);
                         iTween.MoveTo(gameObject, iTween.Hash(
                             "position", target,
                             "speed", speed, "easeType", iTween.EaseType.linear
@@ -176,7 +175,7 @@ public class SkillController : MonoBehaviour
         }
         if (effectDestroy)
         {
-            GameObject effect = Instantiate(effectDestroy.gameObject, newTarget, Quaternion.identity) as GameObject;
+            GameObject effect = Instantiate(effectDestroy.gameObject, newTarget, Quaternion.identity);
             Destroy(effect.gameObject, timeDelay);
         }       
             // The effect fades out through a 1 second shrink after timeLife, and DestroyObj
@@ -219,7 +218,7 @@ public class SkillController : MonoBehaviour
         spAnimator.AttackBySkill();
         if (effectDestroy)
         {
-            GameObject effect = Instantiate(effectDestroy.gameObject, newTarget, Quaternion.identity) as GameObject;
+            GameObject effect = Instantiate(effectDestroy.gameObject, newTarget, Quaternion.identity);
             Destroy(effect.gameObject, timeDelay);
         }
     }
