@@ -45,13 +45,13 @@ public class DialogOver : MonoBehaviour
         switch (state)
         {
             case BoardState.WhiteMate:
-                if (GameManager.Instance.mySide == 0)
+                if (GameManager.Instance.mySide == FEN.BLACK)
                     stateGame = 1;
                 else
                     stateGame = 0;
                 break;
             case BoardState.BlackMate:
-                if (GameManager.Instance.mySide == 1)
+                if (GameManager.Instance.mySide == FEN.WHITE)
                     stateGame = 1;
                 else
                     stateGame = 0;
@@ -134,8 +134,7 @@ public class DialogOver : MonoBehaviour
         // Example: 125 seconds gives 2 minutes, 5 seconds, shown as "2:05".
         int minutes = Mathf.FloorToInt(MenuController.Instance.inTime / 60F);
         int seconds = Mathf.FloorToInt(MenuController.Instance.inTime - minutes * 60);
-        string textTime = string.Format("{0:0}:{1:00}", minutes, seconds);
-        time.text = textTime;
+        time.text = string.Format("{0:0}:{1:00}", minutes, seconds);
 
         move.text = MenuController.Instance.inMove.ToString();
 
