@@ -32,31 +32,31 @@ public class ChatController : MonoBehaviour
 
     public void AddChat(bool isForm = false, string text = "", int keyFace = -1, bool isLocal = true)
     {
-        GameObject obj;
+        GameObject bubble;
 
         if(GameManager.Instance.playWithComputer)
         {
             if(isLocal)
             {
-                obj = Instantiate(itemShowFaceSever.gameObject, itemShowFaceSever.parent, false);
+                bubble = Instantiate(itemShowFaceSever.gameObject, itemShowFaceSever.parent, false);
             }
             else
             {
-                obj = Instantiate(itemShowFaceClient.gameObject, itemShowFaceClient.parent, false);
+                bubble = Instantiate(itemShowFaceClient.gameObject, itemShowFaceClient.parent, false);
             }
         }
         else if(isLocal == PhotonNetwork.isMasterClient)
         {
-            obj = Instantiate(itemShowFaceSever.gameObject, itemShowFaceSever.parent, false);
+            bubble = Instantiate(itemShowFaceSever.gameObject, itemShowFaceSever.parent, false);
         }
         else
         {
-            obj = Instantiate(itemShowFaceClient.gameObject, itemShowFaceClient.parent, false);
+            bubble = Instantiate(itemShowFaceClient.gameObject, itemShowFaceClient.parent, false);
         }
 
-        obj.SetActive(true);
+        bubble.SetActive(true);
 
-        obj.GetComponent<ChatFace>().UpdateData(keyFace,text);
+        bubble.GetComponent<ChatFace>().UpdateData(keyFace,text);
     }
 
     public void AddForm(bool isFace = false)
@@ -75,14 +75,14 @@ public class ChatController : MonoBehaviour
                 {
                     keyFace.Add(faces[i]);
 
-                    if(GameManager.Instance.mySide == 0 && faces[i].name.Contains("White") == false)
+                    if(GameManager.Instance.mySide == FEN.BLACK && faces[i].name.Contains("White") == false)
                     {
                         GameObject temObj = Instantiate(itemFormFace.gameObject, itemFormFace.parent, false);
                         temObj.SetActive(true);
                         temObj.GetComponent<ItemForm>().UpdateData(i);
                     }
 
-                    if(GameManager.Instance.mySide == 1 && faces[i].name.Contains("Black") == false)
+                    if(GameManager.Instance.mySide == FEN.WHITE && faces[i].name.Contains("Black") == false)
                     {
                         GameObject temObj = Instantiate(itemFormFace.gameObject, itemFormFace.parent, false);
                         temObj.SetActive(true);
@@ -118,9 +118,9 @@ public class ChatController : MonoBehaviour
     {
         AudioController.Instance.AudioClick();
 
-        bool off = itemChat.parent.parent.gameObject.activeSelf;
-        itemForm.parent.parent.gameObject.SetActive(off);
-        itemChat.parent.parent.gameObject.SetActive(!off);
+        bool chatShown = itemChat.parent.parent.gameObject.activeSelf;
+        itemForm.parent.parent.gameObject.SetActive(chatShown);
+        itemChat.parent.parent.gameObject.SetActive(!chatShown);
     }
     public void COForm(bool isShow)
     {
