@@ -18,7 +18,7 @@ public class ChatFace : MonoBehaviour
             // Offsets fall within ±300 horizontally and ±200 vertically around the world origin.
             pos.x = 300 * Random.Range(-1f, 1f);
             pos.y = 200 * Random.Range(-1f, 1f);
-            this.transform.position = pos;
+            transform.position = pos;
         }
 
 
@@ -27,7 +27,7 @@ public class ChatFace : MonoBehaviour
             // Start tilt is within ±20 degrees; the tween swings to the mirrored angle and back
             // forever, each leg lasting 0.5 to 1 second.
             float rot = 20 * Random.Range(-1f, 1f);
-            this.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, rot));
+            transform.localRotation = Quaternion.Euler(new Vector3(0, 0, rot));
             iTween.RotateTo(gameObject, iTween.Hash("rotation", new Vector3(0, 0, -rot),
                 "time", Random.Range(1f, 2f) * 0.5f, "easetype",
                 iTween.EaseType.linear, "looptype", iTween.LoopType.pingPong));
@@ -48,8 +48,7 @@ public class ChatFace : MonoBehaviour
         }
         else
         {
-            string text = Translator.Text(keyForm);
-            transform.GetChild(1).GetComponent<UnityEngine.UI.Text>().text = text;
+            transform.GetChild(1).GetComponent<UnityEngine.UI.Text>().text = Translator.Text(keyForm);
             transform.GetChild(0).gameObject.SetActive(false);
         }
         ani = GetComponent<Animator>();
