@@ -32,8 +32,8 @@ public class NotificationInGame : MonoBehaviour {
 		listRect = new List<RectTransform> ();
 		listLenght = new List<float> ();
 		for (int i = 0; i < contentMes.Count; i++) {
-			GameObject item = Instantiate (itemMes.gameObject) as GameObject;
-			item.transform.SetParent(this.transform, false);
+			GameObject item = Instantiate (itemMes.gameObject);
+			item.transform.SetParent(transform, false);
 			Text itemText = item.GetComponent<Text>();
 			itemText.text = contentMes[i];
 			item.GetComponent<RectTransform>().sizeDelta = new Vector2 (itemText.preferredWidth, 30);
