@@ -54,7 +54,7 @@ public class GradientText : BaseMeshEffect
 
 			// Stores the reciprocal of the height. This divides by zero when all vertices share
 			// one y.
-			float uiElementHeight = 1f / (topY - bottomY);
+			float inverseHeight = 1f / (topY - bottomY);
                 vert = new UIVertex();
                 for (int i = 0; i < helper.currentVertCount; i++)
                 {
@@ -62,7 +62,7 @@ public class GradientText : BaseMeshEffect
                     // The gradient runs from EndColor at the bottom to StartColor at the top.
                     // Offset shifts it, and Lerp clamps the factor to 0 to 1; for example an
                     // offset of 0.5 keeps the lower half at EndColor.
-                    vert.color = Color32.Lerp(EndColor, StartColor, ((vert.position.y - bottomY) * uiElementHeight) - Offset);
+                    vert.color = Color32.Lerp(EndColor, StartColor, ((vert.position.y - bottomY) * inverseHeight) - Offset);
                    
                     helper.SetUIVertex(vert, i);
                 }
@@ -81,13 +81,13 @@ public class GradientText : BaseMeshEffect
                         left = xPos;
                 }
 
-                float uiElementWidth = 1f / (right - left);
+                float inverseWidth = 1f / (right - left);
                 vert = new UIVertex();
                 for (int i = 0; i < helper.currentVertCount; i++)
                 {
                     helper.PopulateUIVertex(ref vert, i);
                     // Left edge is EndColor, right edge is StartColor.
-                    vert.color = Color32.Lerp(EndColor, StartColor, ((vert.position.x - left) * uiElementWidth) - Offset);
+                    vert.color = Color32.Lerp(EndColor, StartColor, ((vert.position.x - left) * inverseWidth) - Offset);
                     helper.SetUIVertex(vert, i);
                 }
                 break;
