@@ -51,11 +51,11 @@ public class GridSnap : MonoBehaviour {
         }
         // This is the content offset rounded to a whole cell and negated, which gives the x of the
         // child now in the centre. The exact float compare depends on the snap landing precisely.
-        float currentChild = Mathf.Round(rect.localPosition.x / (grid.cellSize.x + grid.spacing.x)) * (grid.cellSize.x + grid.spacing.x)*-1;
+        float currentChildX = Mathf.Round(rect.localPosition.x / (grid.cellSize.x + grid.spacing.x)) * (grid.cellSize.x + grid.spacing.x)*-1;
         // Child 0 is skipped and never scaled.
         for (int i=1;i<transform.childCount;i++) {
             Transform child = transform.GetChild (i);
-            if (child.localPosition.x == currentChild) {
+            if (child.localPosition.x == currentChildX) {
                 child.localScale = Vector3.Lerp(child.localScale,new Vector3(1f,1f,1f),t);
             } else {
                 child.localScale = Vector3.Lerp(child.localScale,new Vector3(.75f,.75f,1f),t);
