@@ -16,9 +16,9 @@ public class ResetAspect : MonoBehaviour
             if (projection == CameraProjection.Orthographic)
             {
                 // Size 5 on a 1920x1080 screen gives 10 * 800 / 480 * 1080 / 1920 * 0.5 ≈ 4.69.
-                float widthOrigin = cam.orthographicSize * 2;
-                float originHeight = widthOrigin * 800f / 480f;
-                cam.orthographicSize = originHeight * Screen.height / Screen.width * 0.5f;
+                float heightOrigin = cam.orthographicSize * 2;
+                float widthOrigin = heightOrigin * 800f / 480f;
+                cam.orthographicSize = widthOrigin * Screen.height / Screen.width * 0.5f;
             }
 
             else
