@@ -47,11 +47,10 @@ public class RotateControl : MonoBehaviour
             y -= speed;
 
         Quaternion rotation = Quaternion.Euler(0f, y, 0f);
-        Quaternion rot = rotation;
 
         // RotateUpdate eases toward the target each frame, so the 1-second time gives a smooth lag
         // rather than a jump.
-        iTween.RotateUpdate(this.gameObject, iTween.Hash("rotation", rotation.eulerAngles, "time", 1F, "islocal", true));
+        iTween.RotateUpdate(gameObject, iTween.Hash("rotation", rotation.eulerAngles, "time", 1F, "islocal", true));
     }
 
     public void OnDown()
@@ -72,7 +71,7 @@ public class RotateControl : MonoBehaviour
         y -= flip * speed * 10;
 
         Quaternion rotation = Quaternion.Euler(0f, y, 0f);
-        iTween.RotateUpdate(this.gameObject, iTween.Hash("rotation", rotation.eulerAngles, "time", 1F, "islocal", true));
+        iTween.RotateUpdate(gameObject, iTween.Hash("rotation", rotation.eulerAngles, "time", 1F, "islocal", true));
     }
 
     float ClampAngle(float angle, float min, float max)
