@@ -37,7 +37,7 @@ public class SkinnedMeshBaker : MonoBehaviour
             allSkinnedMeshRenderers[i].BakeMesh(meshTemp);
             CombineInstance combineInstance = new CombineInstance();
             combineInstance.mesh = meshTemp;
-            Matrix4x4 worldToLocal = this.transform.worldToLocalMatrix;
+            Matrix4x4 worldToLocal = transform.worldToLocalMatrix;
             Vector3 parentScale = allSkinnedMeshRenderers[i].transform.parent.localScale;
             Vector3 localScale = allSkinnedMeshRenderers[i].transform.localScale;
             
@@ -59,12 +59,12 @@ public class SkinnedMeshBaker : MonoBehaviour
             // An identity local transform keeps the matrices computed against this.transform
             // valid.
             GameObject combinedMeshObject = new GameObject("Combined Mesh - " + material.name);
-            combinedMeshObject.transform.parent = this.transform;
+            combinedMeshObject.transform.parent = transform;
             combinedMeshObject.transform.localPosition = Vector3.zero;
             combinedMeshObject.transform.localScale = Vector3.one;
             combinedMeshObject.transform.localRotation = Quaternion.Euler(Vector3.zero);
             MeshFilter combinedMeshFilter;
-            combinedMeshFilter = combinedMeshFilter = combinedMeshObject.AddComponent<MeshFilter>();
+            combinedMeshFilter = combinedMeshObject.AddComponent<MeshFilter>();
             combinedMeshFilter.mesh = new Mesh();
             combinedMeshFilter.mesh.CombineMeshes(combinedMeshDictionary[material].ToArray(), true, true);
             foreach (CombineInstance baked in combinedMeshDictionary[material])
