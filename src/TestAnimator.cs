@@ -66,11 +66,11 @@ public class TestAnimator : MonoBehaviour
     /// </summary>
     public void AAction(string nameAudio)
     {
-        foreach (StateElement obj in stateElement)
+        foreach (StateElement element in stateElement)
         {
-            if (obj.name == nameAudio)
+            if (element.name == nameAudio)
             {
-                AudioSource.PlayClipAtPoint(obj.clip, transform.position, 1);
+                AudioSource.PlayClipAtPoint(element.clip, transform.position, 1);
                 break;
             }
         }
