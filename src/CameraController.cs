@@ -23,7 +23,7 @@ public class CameraController : MonoBehaviour
     /// </summary>
     public void ChangeSide(int side)
     {
-        transform.position = new Vector3(0, height, side == (int)FEN.WHITE ? -distance : distance);
+        transform.position = new Vector3(0, height, side == FEN.WHITE ? -distance : distance);
         transform.LookAt(Vector3.zero);
     }
 

@@ -20,7 +20,7 @@ public class PlayerChessController : PlayerOfflineChessController
     {
         var manager = GameManager.Instance;
         bool white = MenuController.Instance.typeGame == TypePlay.Online ? PhotonNetwork.isMasterClient : Random.value < 0.5f;
-        manager.mySide = white ? (int)FEN.WHITE : (int)FEN.BLACK;
+        manager.mySide = white ? FEN.WHITE : FEN.BLACK;
         manager.Initialization();
         manager.turnAI = manager.SideToPlay() != manager.mySide;
         manager.ChangeTurn();

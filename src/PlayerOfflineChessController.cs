@@ -22,7 +22,7 @@ public class PlayerOfflineChessController : MonoBehaviour
     {
         var manager = GameManager.Instance;
         // Colour 0, the first pick, is white.
-        manager.mySide = SelectPlayerController.Instance.colorSelected == 0 || MenuController.Instance.typeGame == TypePlay.Two ? (int)FEN.WHITE : (int)FEN.BLACK;
+        manager.mySide = SelectPlayerController.Instance.colorSelected == 0 || MenuController.Instance.typeGame == TypePlay.Two ? FEN.WHITE : FEN.BLACK;
         manager.Initialization();
         if (MenuController.Instance.typeGame == TypePlay.Two)
         {
@@ -52,8 +52,8 @@ public class PlayerOfflineChessController : MonoBehaviour
             }
             cell = hit.transform.GetComponent<CellController>().index;
         }
-        int piece = manager.DragingFrom != -1 ? manager.GetPieceAt(manager.DragingFrom) : (int)FEN.EMPTY;
-        if ((piece == (int)FEN.WHITE_PAWN && cell >= 56 || piece == (int)FEN.BLACK_PAWN && cell < 8) && manager.Move(cell))
+        int piece = manager.DragingFrom != -1 ? manager.GetPieceAt(manager.DragingFrom) : FEN.EMPTY;
+        if ((piece == FEN.WHITE_PAWN && cell >= 56 || piece == FEN.BLACK_PAWN && cell < 8) && manager.Move(cell))
         {
             pendingCell = cell;
             manager.CallDialogPromotion();
