@@ -117,10 +117,10 @@ public abstract class Engine : MonoBehaviour
 
     static Engine()
     {
-        var r = new System.Random(2024);
+        var random = new System.Random(2024);
         for (int i = 64; i < Zobrist.Length; i++)
         {
-            Zobrist[i] = r.NextInt64();
+            Zobrist[i] = random.NextInt64();
         }
         Zobrist[ZEp] = 0; // no en passant square
         Zobrist[ZCastle] = 0; // no castling rights
@@ -132,7 +132,7 @@ public abstract class Engine : MonoBehaviour
         var parts = fen.Trim().Split(' ');
         board = new int[64];
         hash = 0;
-        int sq = 56;
+        int sq = (int)Squares.A8;
         foreach (var c in parts[0])
         {
             if (c == '/')
@@ -145,8 +145,8 @@ public abstract class Engine : MonoBehaviour
             }
             else
             {
-                int t = "pnbrqk".IndexOf(char.ToLower(c)) + 1;
-                Put(sq++, char.IsUpper(c) ? t : t | 8);
+                int type = "pnbrqk".IndexOf(char.ToLower(c)) + 1;
+                Put(sq++, char.IsUpper(c) ? type : type | 8);
             }
         }
         side = parts.Length > 1 && parts[1] == "b" ? FEN.BLACK : FEN.WHITE;
@@ -346,7 +346,7 @@ public abstract class Engine : MonoBehaviour
             for (t = Step(sq, Dirs[i], Dirs[i + 1]); t >= 0; t = Step(t, Dirs[i], Dirs[i + 1]))
             {
                 int p = board[t];
-                if (p != 0)
+                if (p != FEN.EMPTY)
                 {
                     if (p == (slider | color) || p == (5 | color))
                     {
@@ -372,19 +372,19 @@ public abstract class Engine : MonoBehaviour
         {
             int cap = to + (side == FEN.WHITE ? -8 : 8);
             u.captured = board[cap];
-            Put(cap, 0);
+            Put(cap, FEN.EMPTY);
         }
         Put(to, Move.GetPromo(m) != 0 ? Move.GetPromo(m) | (p & 8) : p);
-        Put(from, 0);
+        Put(from, FEN.EMPTY);
         if ((m & Move.Castle) != 0)
         {
             int rf = to > from ? from + 3 : from - 4, rt = to > from ? from + 1 : from - 1;
             Put(rt, board[rf]);
-            Put(rf, 0);
+            Put(rf, FEN.EMPTY);
         }
         castle &= CastleMask(from) & CastleMask(to);
         ep = (m & Move.Double) != 0 ? (from + to) / 2 : -1;
-        half = (p & 7) == 1 || u.captured != 0 ? 0 : half + 1;
+        half = (p & 7) == 1 || u.captured != FEN.EMPTY ? 0 : half + 1;
         full += side == FEN.BLACK ? 1 : 0;
         side ^= 1;
         hash ^= Zobrist[ZCastle + castle] ^ Zobrist[ZEp + ep + 1];
@@ -406,7 +406,7 @@ public abstract class Engine : MonoBehaviour
         int m = u.move, from = Move.GetFrom(m), to = Move.GetTo(m);
         bool enPassant = (m & Move.EnPassant) != 0;
         Put(from, Move.GetPromo(m) != 0 ? 1 | (board[to] & 8) : board[to]);
-        Put(to, enPassant ? 0 : u.captured);
+        Put(to, enPassant ? FEN.EMPTY : u.captured);
         if (enPassant)
         {
             Put(to + (side == FEN.WHITE ? -8 : 8), u.captured);
@@ -415,7 +415,7 @@ public abstract class Engine : MonoBehaviour
         {
             int rf = to > from ? from + 3 : from - 4, rt = to > from ? from + 1 : from - 1;
             Put(rf, board[rt]);
-            Put(rt, 0);
+            Put(rt, FEN.EMPTY);
         }
         castle = u.castle;
         ep = u.ep;
@@ -428,8 +428,8 @@ public abstract class Engine : MonoBehaviour
     /// </summary>
     static int CastleMask(int sq)
     {
-        return sq == 0 ? ~2 : sq == 7 ? ~1 : sq == 4 ? ~3 : sq == 56 ? ~8 : sq == 63 ? ~4 :
-            sq == 60 ? ~12 : ~0;
+        return sq == (int)Squares.A1 ? ~2 : sq == (int)Squares.H1 ? ~1 : sq == (int)Squares.E1 ? ~3 : sq == (int)Squares.A8 ? ~8 : sq == (int)Squares.H8 ? ~4 :
+            sq == (int)Squares.E8 ? ~12 : ~0;
     }
     #endregion
 
@@ -454,7 +454,7 @@ public abstract class Engine : MonoBehaviour
         for (int sq = 0; sq < 64; sq++)
         {
             int p = board[sq], t;
-            if (p == 0 || (p & 8) != own)
+            if (p == FEN.EMPTY || (p & 8) != own)
             {
                 continue;
             }
@@ -463,11 +463,11 @@ public abstract class Engine : MonoBehaviour
             {
                 int rank = sq >> 3;
                 t = Step(sq, 0, dr);
-                if (!caps && board[t] == 0)
+                if (!caps && board[t] == FEN.EMPTY)
                 {
                     AddPawn(ply, ref n, sq | t << 6, 0);
                     int two = Step(t, 0, dr);
-                    if (rank == (side == FEN.WHITE ? 1 : 6) && board[two] == 0)
+                    if (rank == (side == FEN.WHITE ? 1 : 6) && board[two] == FEN.EMPTY)
                     {
                         Add(ply, ref n, sq | two << 6 | Move.Double, 0);
                     }
@@ -479,7 +479,7 @@ public abstract class Engine : MonoBehaviour
                     {
                         continue;
                     }
-                    if (board[t] != 0 && (board[t] & 8) != own)
+                    if (board[t] != FEN.EMPTY && (board[t] & 8) != own)
                     {
                         AddPawn(ply, ref n, sq | t << 6, 1000 + (board[t] & 7) * 10 - 1);
                     }
@@ -496,7 +496,7 @@ public abstract class Engine : MonoBehaviour
             {
                 for (t = Step(sq, dirs[i], dirs[i + 1]); t >= 0; t = Step(t, dirs[i], dirs[i + 1]))
                 {
-                    if (board[t] == 0)
+                    if (board[t] == FEN.EMPTY)
                     {
                         if (!caps)
                         {
@@ -517,15 +517,15 @@ public abstract class Engine : MonoBehaviour
                     }
                 }
             }
-            if (type == 6 && !caps && sq == (side == FEN.WHITE ? 4 : 60))
+            if (type == 6 && !caps && sq == (side == FEN.WHITE ? (int)Squares.E1 : (int)Squares.E8))
             {
                 int rights = side == FEN.WHITE ? castle : castle >> 2;
-                if ((rights & 1) != 0 && board[sq + 1] == 0 && board[sq + 2] == 0 &&
+                if ((rights & 1) != 0 && board[sq + 1] == FEN.EMPTY && board[sq + 2] == FEN.EMPTY &&
                     !Attacked(sq, side ^ 1) && !Attacked(sq + 1, side ^ 1))
                 {
                     Add(ply, ref n, sq | (sq + 2) << 6 | Move.Castle, 0);
                 }
-                if ((rights & 2) != 0 && board[sq - 1] == 0 && board[sq - 2] == 0 && board[sq - 3] == 0 &&
+                if ((rights & 2) != 0 && board[sq - 1] == FEN.EMPTY && board[sq - 2] == FEN.EMPTY && board[sq - 3] == FEN.EMPTY &&
                     !Attacked(sq, side ^ 1) && !Attacked(sq - 1, side ^ 1))
                 {
                     Add(ply, ref n, sq | (sq - 2) << 6 | Move.Castle, 0);
@@ -592,8 +592,8 @@ public abstract class Engine : MonoBehaviour
     /// </summary>
     int Think()
     {
-        string level = MenuController.Instance != null ? MenuController.Instance.lvOnline : "b";
-        int depth = level == "p" ? 5 : level == "e" ? 4 : 2;
+        string level = MenuController.Instance != null ? MenuController.Instance.lvOnline : Constant.Beginner;
+        int depth = level == Constant.Professional ? 5 : level == Constant.Experien ? 4 : 2;
         stop = false;
         nodes = 0;
         rootBest = 0;
@@ -745,8 +745,8 @@ public abstract class Engine : MonoBehaviour
 
     int ProbePV()
     {
-        var e = pvTable.data[(int)((ulong)hash % (ulong)pvTable.numEntries)];
-        return e.hash == hash ? e.move : 0;
+        var entry = pvTable.data[(int)((ulong)hash % (ulong)pvTable.numEntries)];
+        return entry.hash == hash ? entry.move : 0;
     }
 
     void StorePV(int move)
@@ -771,11 +771,11 @@ public abstract class Engine : MonoBehaviour
         for (int sq = 0; sq < 64; sq++)
         {
             int p = board[sq];
-            if (p == 0)
+            if (p == FEN.EMPTY)
             {
                 continue;
             }
-            int white = CheckColor(p), f = sq & 7, rank = white == FEN.WHITE ? sq >> 3 : 7 - (sq >> 3);
+            int color = CheckColor(p), f = sq & 7, rank = color == FEN.WHITE ? sq >> 3 : 7 - (sq >> 3);
             int centre = System.Math.Min(f, 7 - f) + System.Math.Min(sq >> 3, 7 - (sq >> 3));
             int v = Value[p & 7];
             switch (p & 7)
@@ -799,7 +799,7 @@ public abstract class Engine : MonoBehaviour
                     v += endgame ? centre * 10 : (rank == 0 ? 20 : -rank * 15) + (f == 3 || f == 4 ? -10 : 0);
                     break;
             }
-            score += white == side ? v : -v;
+            score += color == side ? v : -v;
         }
         if (endgame && System.Math.Abs(score) > 200)
         {
