@@ -290,16 +290,16 @@ public class Connector : MonoBehaviour
                 {
                     Ranking tempR = new Ranking();
 
-                    tempR.Name = fields[0].ToString();
-                    int.TryParse(fields[1].ToString(), out tempR.Win);
-                    int.TryParse(fields[2].ToString(), out tempR.Lose);
-                    int.TryParse(fields[3].ToString(), out tempR.Draw);
-                    int.TryParse(fields[4].ToString(), out tempR.Surrender);
-                    int.TryParse(fields[5].ToString(), out tempR.Exp);
-                    tempR.ID = fields[6].ToString();
-                    if(fields[7].ToString() != string.Empty)
+                    tempR.Name = fields[0];
+                    int.TryParse(fields[1], out tempR.Win);
+                    int.TryParse(fields[2], out tempR.Lose);
+                    int.TryParse(fields[3], out tempR.Draw);
+                    int.TryParse(fields[4], out tempR.Surrender);
+                    int.TryParse(fields[5], out tempR.Exp);
+                    tempR.ID = fields[6];
+                    if(fields[7] != string.Empty)
                     {
-                        int.TryParse(fields[7].ToString(), out tempR.IndexAvatar);
+                        int.TryParse(fields[7], out tempR.IndexAvatar);
                     }
                     else
                     {
@@ -311,16 +311,16 @@ public class Connector : MonoBehaviour
                 {
                     Ranking tempR = new Ranking();
 
-                    tempR.Name = fields[0].ToString();
-                    int.TryParse(fields[1].ToString(), out tempR.Win);
-                    int.TryParse(fields[2].ToString(), out tempR.Lose);
-                    int.TryParse(fields[3].ToString(), out tempR.Draw);
+                    tempR.Name = fields[0];
+                    int.TryParse(fields[1], out tempR.Win);
+                    int.TryParse(fields[2], out tempR.Lose);
+                    int.TryParse(fields[3], out tempR.Draw);
                     tempR.Surrender = 0;
-                    int.TryParse(fields[4].ToString(), out tempR.Exp);
-                    tempR.ID = fields[5].ToString();
-                    if (fields[6].ToString() != string.Empty)
+                    int.TryParse(fields[4], out tempR.Exp);
+                    tempR.ID = fields[5];
+                    if (fields[6] != string.Empty)
                     {
-                        int.TryParse(fields[6].ToString(), out tempR.IndexAvatar);
+                        int.TryParse(fields[6], out tempR.IndexAvatar);
                     }
                     else
                     {

@@ -106,7 +106,7 @@ public class RankingController : MonoBehaviour
 
             // Each row is a copy of the hidden template row; the template itself is kept and
             // hidden after the loop.
-            GameObject g_Item = Instantiate(itemRank.gameObject, itemRank.parent, false) as GameObject;
+            GameObject g_Item = Instantiate(itemRank.gameObject, itemRank.parent, false);
             g_Item.GetComponent<ItemRank>().UpdateData(i);
             g_Item.SetActive(true);
             lstRank.Add(g_Item);

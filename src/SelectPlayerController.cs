@@ -160,7 +160,7 @@ public class SelectPlayerController : MonoBehaviour
 
             for (int i = 0; i < playerAvata.Count; i++)
             {
-                GameObject ava = Instantiate(itemAvata, itemAvata.transform.parent, false) as GameObject;
+                GameObject ava = Instantiate(itemAvata, itemAvata.transform.parent, false);
                 ava.GetComponent<ItemAvata>().UpdateData(i);
                 ava.SetActive(true);
 
@@ -177,7 +177,7 @@ public class SelectPlayerController : MonoBehaviour
                 }
                 else
                 {
-                    GameObject ava = Instantiate(itemAvata, itemAvata.transform.parent, false) as GameObject;
+                    GameObject ava = Instantiate(itemAvata, itemAvata.transform.parent, false);
                     ava.GetComponent<ItemAvata>().UpdateData(i);
 
                     if (i >= lstAvata.Count)
@@ -256,7 +256,7 @@ public class SelectPlayerController : MonoBehaviour
 
             for (int i = 0; i < SidePiece.Count; i++)
             {
-                GameObject side = Instantiate(itemsSide, itemsSide.transform.parent, false) as GameObject;
+                GameObject side = Instantiate(itemsSide, itemsSide.transform.parent, false);
                 side.SetActive(true);
 
                 side.GetComponent<ItemSide>().UpdateData(i);
@@ -370,7 +370,7 @@ public class SelectPlayerController : MonoBehaviour
         {
             Destroy(parent3DShop.GetChild(0).gameObject);
         }
-        GameObject objectShop = Instantiate(tran.gameObject, parent3DShop, false) as GameObject;
+        GameObject objectShop = Instantiate(tran.gameObject, parent3DShop, false);
         SparepartController psc = objectShop.GetComponent<SparepartController>();
 
         psc.ReadSparepart();
@@ -395,7 +395,7 @@ public class SelectPlayerController : MonoBehaviour
                 {
                     for (int j = 0; j < psc.pieceSparepart[i].SparepartItem.Count; j++)
                     {
-                        GameObject item = Instantiate(itemShop, itemShop.transform.parent, false) as GameObject;
+                        GameObject item = Instantiate(itemShop, itemShop.transform.parent, false);
                         item.SetActive(true);
 
                         ItemShop shopItem = item.GetComponent<ItemShop>();
@@ -421,7 +421,7 @@ public class SelectPlayerController : MonoBehaviour
                 {
                     if (psc.pieceSkill[i].InShop)
                     {
-                        GameObject item = Instantiate(itemShop, itemShop.transform.parent, false) as GameObject;
+                        GameObject item = Instantiate(itemShop, itemShop.transform.parent, false);
                         item.SetActive(true);
 
                         ItemShop shopItem = item.GetComponent<ItemShop>();
@@ -469,7 +469,7 @@ public class SelectPlayerController : MonoBehaviour
 
             for (int i = 0; i < playerMap.Count; i++)
             {
-                GameObject map = Instantiate(itemMap, itemMap.transform.parent, false) as GameObject;
+                GameObject map = Instantiate(itemMap, itemMap.transform.parent, false);
                 map.GetComponent<ItemMap>().UpdateData(i);
                 map.SetActive(true);
                 lstMap.Add(map);
@@ -485,7 +485,7 @@ public class SelectPlayerController : MonoBehaviour
                 }
                 else
                 {
-                    GameObject map = Instantiate(itemMap, itemMap.transform.parent, false) as GameObject;
+                    GameObject map = Instantiate(itemMap, itemMap.transform.parent, false);
                     map.GetComponent<ItemMap>().UpdateData(i);
 
                     if (i >= lstMap.Count)

@@ -205,7 +205,7 @@ public class SparepartController : MonoBehaviour
                     // present while the new one is added.
                     Destroy(parent.GetChild(0).gameObject);
                 }
-                GameObject myObject = Instantiate(model.gameObject, parent, false) as GameObject;
+                GameObject myObject = Instantiate(model.gameObject, parent, false);
                 if (myObject.GetComponent<ItemSparepart>())
                 {
                     myObject.GetComponent<ItemSparepart>().UpdateConfig(true, this);
@@ -216,7 +216,7 @@ public class SparepartController : MonoBehaviour
                     {
                         Destroy(pieceSparepart[i].OtherParent.GetChild(0).gameObject);
                     }
-                    GameObject myObject2 = Instantiate(model.gameObject, pieceSparepart[i].OtherParent, false) as GameObject;
+                    GameObject myObject2 = Instantiate(model.gameObject, pieceSparepart[i].OtherParent, false);
                     if (myObject2.GetComponent<ItemSparepart>())
                     {
                         myObject2.GetComponent<ItemSparepart>().UpdateConfig(true, this);
@@ -333,7 +333,7 @@ public class SparepartController : MonoBehaviour
                 Array.Resize(ref ids, i + 1);
                 ids[i] = "x";
             }
-            if (int.TryParse(ids[i].ToString(), out itemIndex))
+            if (int.TryParse(ids[i], out itemIndex))
             {
                 if (slot.Parent != null)
                 {
@@ -343,7 +343,7 @@ public class SparepartController : MonoBehaviour
                         Destroy(slot.Parent.GetChild(0).gameObject);
                     }
 
-                    myObject = Instantiate(slot.SparepartItem[int.Parse(ids[i].ToString())].Transform.gameObject, slot.Parent, false) as GameObject;
+                    myObject = Instantiate(slot.SparepartItem[int.Parse(ids[i])].Transform.gameObject, slot.Parent, false);
 
                     if (slot.OtherParent != null)
                     {
@@ -351,7 +351,7 @@ public class SparepartController : MonoBehaviour
                         {
                             Destroy(slot.OtherParent.GetChild(0).gameObject);
                         }
-                        myObject2 = Instantiate(slot.SparepartItem[int.Parse(ids[i].ToString())].Transform.gameObject, slot.OtherParent, false) as GameObject;
+                        myObject2 = Instantiate(slot.SparepartItem[int.Parse(ids[i])].Transform.gameObject, slot.OtherParent, false);
                     }
 
                     // The weapon's children become the piece's weapon effects, taken from both
@@ -379,7 +379,7 @@ public class SparepartController : MonoBehaviour
                 {
                     // A slot without a parent uses the asset itself, so material changes on it
                     // reach the shared object.
-                    myObject = slot.SparepartItem[int.Parse(ids[i].ToString())].Transform.gameObject;
+                    myObject = slot.SparepartItem[int.Parse(ids[i])].Transform.gameObject;
                 }
 
                 if (myObject.GetComponent<ItemSparepart>())
