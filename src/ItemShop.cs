@@ -21,9 +21,9 @@ public class ItemShop : MonoBehaviour
 	[HideInInspector]
 	public int p;
 	[HideInInspector]
-	public bool o;
+	public bool owned;
 	[HideInInspector]
-	public bool u;
+	public bool inUse;
 	private SparepartController spc;
 	public Button butBuy;
 	public Button butScrap;
@@ -76,8 +76,8 @@ public class ItemShop : MonoBehaviour
 					price.text = Translator.Text("STORE_USING");
 					price.color = Color.green;
 				}
-				o = sparepartItem.Owned;
-				u = sparepartItem.Using;
+				owned = sparepartItem.Owned;
+				inUse = sparepartItem.Using;
 				// The preview model is created only on a first update; refreshes skip it so copies
 				// don't pile up under parent.
 				if (!isReupdate)
@@ -132,8 +132,8 @@ public class ItemShop : MonoBehaviour
 					gif.gifPath = sparepartSkill.pathGif;
 					gif.Gif();
 				}
-				o = sparepartSkill.Owned;
-				u = sparepartSkill.Using;
+				owned = sparepartSkill.Owned;
+				inUse = sparepartSkill.Using;
 				CheckButton();
 			}
 		}
@@ -153,9 +153,9 @@ public class ItemShop : MonoBehaviour
 	/// </summary>
 	private void CheckButton()
 	{
-		butTry.gameObject.SetActive(!isSkill && !u);
-		butBuy.gameObject.SetActive(!o);
-		butUse.gameObject.SetActive(o && !u);
+		butTry.gameObject.SetActive(!isSkill && !inUse);
+		butBuy.gameObject.SetActive(!owned);
+		butUse.gameObject.SetActive(owned && !inUse);
 	}
 
 	/// <summary>
@@ -163,7 +163,7 @@ public class ItemShop : MonoBehaviour
 	/// </summary>
 	public void OnClick()
 	{
-		MenuController.Instance.EquippedBuy(i, j, o, p);
+		MenuController.Instance.EquippedBuy(i, j, owned, p);
 	}
 
 	public void Try()
