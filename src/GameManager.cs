@@ -1810,35 +1810,34 @@ public class GameManager : Engine
             if (isPromotion)
             {
                 // The engine already holds the promoted piece at 'to'. The pawn model is destroyed
-                // and rebuilt from the matching piece set. The numbers passed are sparepart
-                // offsets (index + 8), not TypePiece values.
+                // and rebuilt from the matching piece set.
                 PieceObj[to].GetComponent<Piece>().spAnimator.EAction("Promotion");
                 Destroy(PieceObj[to].gameObject);
                 switch (GetPieceAt(to))
                 {
                     case FEN.WHITE_BISHOP:
-                        CreatePiece(WhitePieces.Bishop, to, 4);
+                        CreatePiece(WhitePieces.Bishop, to, (int)TypePiece.Bishop);
                         break;
                     case FEN.WHITE_KNIGHT:
-                        CreatePiece(WhitePieces.Knight, to, 3);
+                        CreatePiece(WhitePieces.Knight, to, (int)TypePiece.Knight);
                         break;
                     case FEN.WHITE_ROOK:
-                        CreatePiece(WhitePieces.Rook, to, 2);
+                        CreatePiece(WhitePieces.Rook, to, (int)TypePiece.Rook);
                         break;
                     case FEN.WHITE_QUEEN:
-                        CreatePiece(WhitePieces.Queen, to, 1);
+                        CreatePiece(WhitePieces.Queen, to, (int)TypePiece.Queen);
                         break;
                     case FEN.BLACK_BISHOP:
-                        CreatePiece(BlackPieces.Bishop, to, 4, false);
+                        CreatePiece(BlackPieces.Bishop, to, (int)TypePiece.Bishop, false);
                         break;
                     case FEN.BLACK_KNIGHT:
-                        CreatePiece(BlackPieces.Knight, to, 3, false);
+                        CreatePiece(BlackPieces.Knight, to, (int)TypePiece.Knight, false);
                         break;
                     case FEN.BLACK_ROOK:
-                        CreatePiece(BlackPieces.Rook, to, 2, false);
+                        CreatePiece(BlackPieces.Rook, to, (int)TypePiece.Rook, false);
                         break;
                     case FEN.BLACK_QUEEN:
-                        CreatePiece(BlackPieces.Queen, to, 1, false);
+                        CreatePiece(BlackPieces.Queen, to, (int)TypePiece.Queen, false);
                         break;
                 }
                 isPromotion = false;
