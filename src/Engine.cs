@@ -428,8 +428,8 @@ public abstract class Engine : MonoBehaviour
     /// </summary>
     static int CastleMask(int sq)
     {
-        return sq == (int)Squares.A1 ? ~2 : sq == (int)Squares.H1 ? ~1 : sq == (int)Squares.E1 ? ~3 : sq == (int)Squares.A8 ? ~8 : sq == (int)Squares.H8 ? ~4 :
-            sq == (int)Squares.E8 ? ~12 : ~0;
+        return sq == (int)Squares.A1 ? ~2 : sq == (int)Squares.H1 ? ~1 : sq == (int)Squares.E1 ? ~3 :
+            sq == (int)Squares.A8 ? ~8 : sq == (int)Squares.H8 ? ~4 : sq == (int)Squares.E8 ? ~12 : ~0;
     }
     #endregion
 
