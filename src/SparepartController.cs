@@ -343,7 +343,7 @@ public class SparepartController : MonoBehaviour
                         Destroy(slot.Parent.GetChild(0).gameObject);
                     }
 
-                    myObject = Instantiate(slot.SparepartItem[int.Parse(ids[i])].Transform.gameObject, slot.Parent, false);
+                    myObject = Instantiate(slot.SparepartItem[itemIndex].Transform.gameObject, slot.Parent, false);
 
                     if (slot.OtherParent != null)
                     {
@@ -351,7 +351,7 @@ public class SparepartController : MonoBehaviour
                         {
                             Destroy(slot.OtherParent.GetChild(0).gameObject);
                         }
-                        myObject2 = Instantiate(slot.SparepartItem[int.Parse(ids[i])].Transform.gameObject, slot.OtherParent, false);
+                        myObject2 = Instantiate(slot.SparepartItem[itemIndex].Transform.gameObject, slot.OtherParent, false);
                     }
 
                     // The weapon's children become the piece's weapon effects, taken from both
@@ -379,7 +379,7 @@ public class SparepartController : MonoBehaviour
                 {
                     // A slot without a parent uses the asset itself, so material changes on it
                     // reach the shared object.
-                    myObject = slot.SparepartItem[int.Parse(ids[i])].Transform.gameObject;
+                    myObject = slot.SparepartItem[itemIndex].Transform.gameObject;
                 }
 
                 if (myObject.GetComponent<ItemSparepart>())
